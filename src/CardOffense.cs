@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members of its own to GameCard.
+/// </summary>
+public class CardOffense : GameCard
+{
+
+}
