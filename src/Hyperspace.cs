@@ -223,8 +223,7 @@ public class Hyperspace : TNBehaviour
 		{
 			if (ships[i].factionID == factionID)
 			{
-				// Counts entries, not their sizes, unlike CountIncomingShips.
-				++count;
+				count += ships[i].size;
 			}
 		}
 
@@ -247,7 +246,7 @@ public class Hyperspace : TNBehaviour
 
 				if (route && route.s1.tno.uid > 255 || route.s2.tno.uid > 255)
 				{
-					canUseLargeUIDs = false;
+					canUseLargeUIDs = true;
 					break;
 				}
 			}

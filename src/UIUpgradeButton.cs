@@ -32,10 +32,16 @@ public class UIUpgradeButton : MonoBehaviour
 		}
 		else if (PlayerProfile.allowedToAccessInternet)
 		{
-			// With internet allowed, only the Amazon store does anything here.
+			// With internet allowed, Amazon opens its store; the others save, then open the web page.
 			if (UIVersion.marketplace == UIVersion.Marketplace.AndroidAmazon)
 			{
 				Application.OpenURL("http://www.amazon.com/dp/B00CA3C1N4");
+			}
+			else
+			{
+				mButton.isEnabled = false;
+				PlayerProfile.onSaveResult = OnSaveResult;
+				PlayerProfile.SaveOnline();
 			}
 		}
 		else
