@@ -18,6 +18,15 @@ public class PlayerProfile : MonoBehaviour
 
 	static public OnSaveResult onSaveResult;
 
+	/// <summary>
+	/// Values of accessLevel: 1 = limited (downloaded), 2 = full (purchased).
+	/// </summary>
+
+	static public class AccessLevel
+	{
+		public const int Downloaded = 1, Purchased = 2;
+	}
+
 	// Web request used for server queries
 	WWW mRequest;
 

@@ -42,6 +42,7 @@ static public class EngineLoop
 	static public void Step (float seconds)
 	{
 		if (seconds < 0f) seconds = 0f;
+		Flush();
 		++mFrame;
 		mUnscaledDelta = seconds;
 		mDelta = seconds * mTimeScale;
@@ -100,6 +101,12 @@ static public class EngineLoop
 			}
 		}
 
+		Flush();
+	}
+
+	/// <summary>Destroys what Destroy marked; also run before a frame, for what input or a level load marked between frames.</summary>
+	static void Flush ()
+	{
 		while (sDestroy.Count > 0)
 		{
 			Object[] dead = sDestroy.ToArray();
