@@ -16,6 +16,9 @@ public class Camera : Behaviour
 	/// <summary>Layers that receive events.</summary>
 	public int eventMask = -1;
 
+	/// <summary>Distance of the near plane, where rays from the screen start (may be negative).</summary>
+	public float nearClipPlane = 0.3f;
+
 	internal override void OnAttach () { EngineLoop.sCameras.Add(this); }
 	internal override void OnDetach () { EngineLoop.sCameras.Remove(this); }
 
@@ -55,7 +58,7 @@ public class Camera : Behaviour
 		Transform t = transform;
 		Quaternion r = t.rotation;
 		Vector3 o = new Vector3((p.x / Screen.width - 0.5f) * viewWidth, (p.y / Screen.height - 0.5f) * viewHeight, 0f);
-		return new Ray(t.position + r * o, r * Vector3.forward);
+		return new Ray(t.position + r * o + r * Vector3.forward * nearClipPlane, r * Vector3.forward);
 	}
 }
 

@@ -1,0 +1,304 @@
+// The start: loads a level and plays it, reading one command a line from standard input.
+// It does only the engine's part: frames, input delivered to named objects, level loads, remote players.
+
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Console start of the game: arguments choose the first level and the PlayerPrefs the game reads.
+/// </summary>
+
+static public class Program
+{
+	/// <summary>
+	/// Length of one frame in seconds.
+	/// </summary>
+
+	public const float frame = 0.05f;
+
+	/// <summary>
+	/// Seconds of frames run after a level is loaded, so that its Start methods run and its first screen shows.
+	/// </summary>
+
+	public const float settle = 0.5f;
+
+	static Dictionary<string, TNet.Player> mRemote = new Dictionary<string, TNet.Player>();
+
+	static int Main (string[] args)
+	{
+		string level = "Menu";
+
+		for (int i = 0; i < args.Length; ++i)
+		{
+			string a = args[i];
+
+			if (!a.StartsWith("--"))
+			{
+				level = a;
+			}
+			else if (i + 1 < args.Length && Option(a, args[i + 1]))
+			{
+				++i;
+			}
+			else
+			{
+				Console.WriteLine("Usage: Example [Menu|Small|Medium|Large] [--seed N] [--players P] [--challenge C] [--type T]");
+				return 1;
+			}
+		}
+
+		LevelBuilder.Register();
+		Load(level);
+
+		string line;
+
+		while (!EngineLoop.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			if (!Execute(line)) Console.WriteLine("? " + line);
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Write an option to the PlayerPrefs key the game reads.
+	/// </summary>
+
+	static bool Option (string name, string val)
+	{
+		string key = null;
+		if (name == "--seed") key = "Seed";
+		else if (name == "--players") key = "Players";
+		else if (name == "--challenge") key = GameManager.challengeKey;
+		else if (name == "--type") key = GameManager.gameTypeKey;
+		if (key == null) return false;
+		PlayerPrefs.SetString(key, val);
+		return true;
+	}
+
+	/// <summary>
+	/// Load a level, then run its first frames.
+	/// </summary>
+
+	static public void Load (string level)
+	{
+		Application.LoadLevel(level);
+		EngineLoop.Run(settle, frame);
+	}
+
+	/// <summary>
+	/// Run one command. Returns false if it is not understood or its object is not found.
+	/// </summary>
+
+	static public bool Execute (string line)
+	{
+		string[] w = line.Split(new char[] { ' ' }, 2);
+		string cmd = w[0];
+		string rest = (w.Length > 1) ? w[1].Trim() : "";
+
+		switch (cmd)
+		{
+			case "wait":
+			{
+				float s;
+				if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) return false;
+				EngineLoop.Run(s, frame);
+				return true;
+			}
+			case "load":
+			{
+				Load(rest);
+				return true;
+			}
+			case "show":
+			{
+				Console.Write(Show());
+				return true;
+			}
+			case "profile-server":
+			{
+				string url = ProfileServer.Start(0);
+				Environment.SetEnvironmentVariable("UNITY_WWW_BASE", url);
+				Console.WriteLine("profile service at " + url);
+				return true;
+			}
+			case "join": return Join(rest);
+			case "leave": return Leave(rest);
+			case "say": return Say(rest);
+		}
+		return Deliver(cmd, rest);
+	}
+
+	/// <summary>
+	/// A remote player connects through the server stand-in (joining the local player's channel).
+	/// </summary>
+
+	static bool Join (string name)
+	{
+		TNet.Player p = TNet.TNServer.RemotePlayerJoin(name);
+		if (p == null) return false;
+		mRemote[name] = p;
+		return true;
+	}
+
+	static bool Leave (string name)
+	{
+		TNet.Player p;
+		if (!mRemote.TryGetValue(name, out p)) return false;
+		mRemote.Remove(name);
+		TNet.TNServer.RemotePlayerLeave(p);
+		return true;
+	}
+
+	/// <summary>
+	/// A remote player's chat line: the in-game chat's RFC, or else the lobby chat's.
+	/// </summary>
+
+	static bool Say (string rest)
+	{
+		string[] w = rest.Split(new char[] { ' ' }, 2);
+		string text = (w.Length > 1) ? w[1] : "";
+		TNet.Player p;
+		if (!mRemote.TryGetValue(w[0], out p)) return false;
+
+		UIGameChat gc = UnityEngine.Object.FindObjectOfType<UIGameChat>();
+		LobbyChat lc = UnityEngine.Object.FindObjectOfType<LobbyChat>();
+
+		if (gc != null) TNet.TNServer.RemoteSend(p, gc.GetComponent<TNet.TNObject>().uid, "OnChat", p.id, text);
+		else if (lc != null) TNet.TNServer.RemoteSend(p, lc.tno.uid, "ChatMSG", p.id, text);
+		else return false;
+		return true;
+	}
+
+	/// <summary>
+	/// Deliver input to named objects: click, rclick, press, drag, drop, type.
+	/// </summary>
+
+	static bool Deliver (string cmd, string rest)
+	{
+		bool two = (cmd == "drag" || cmd == "drop" || cmd == "type");
+		if (!two && cmd != "click" && cmd != "rclick" && cmd != "press") return false;
+
+		string[] n = two ? Split(rest, cmd != "type") : new string[] { rest, null };
+		GameObject go = (n != null) ? LevelBuilder.Find(n[0]) : null;
+		if (go == null) return false;
+
+		if (cmd == "click") return UICamera.Click(go);
+		if (cmd == "rclick") return UICamera.RightClick(go);
+
+		if (cmd == "press")
+		{
+			UICamera.Press(go, true);
+			return UICamera.Press(go, false);
+		}
+
+		if (cmd == "type")
+		{
+			UIInput input = go.GetComponent<UIInput>();
+			if (input == null) input = go.GetComponentInChildren<UIInput>();
+			return UICamera.Submit(input, n[1]);
+		}
+
+		GameObject to = LevelBuilder.Find(n[1]);
+		if (to == null) return false;
+		if (cmd == "drop") return UICamera.Drop(go, to);
+
+		// Drag: press on the object, move the touch to the other one's screen point, release over it
+		Camera cam = Camera.main;
+		Vector3 a = ScreenPoint(cam, go);
+		Vector3 b = ScreenPoint(cam, to);
+		UICamera.Press(go, true);
+		UICamera.Drag(go, new Vector2(b.x - a.x, b.y - a.y));
+		return UICamera.Drop(go, to);
+	}
+
+	/// <summary>
+	/// Split "FIRST SECOND" where names may hold spaces: the longest first name that is found wins
+	/// (and, if 'both', the second must be found too).
+	/// </summary>
+
+	static string[] Split (string rest, bool both)
+	{
+		for (int i = rest.Length - 1; i > 0; --i)
+		{
+			if (rest[i] != ' ') continue;
+			string a = rest.Substring(0, i).Trim();
+			string b = rest.Substring(i + 1).Trim();
+			if (LevelBuilder.Find(a) != null && (!both || LevelBuilder.Find(b) != null)) return new string[] { a, b };
+		}
+		return null;
+	}
+
+	static Vector3 ScreenPoint (Camera cam, GameObject go)
+	{
+		if (cam == null) return Vector3.zero;
+		return cam.ViewportToScreenPoint(cam.WorldToViewportPoint(go.transform.position));
+	}
+
+	/// <summary>
+	/// What the screen shows: every enabled label with its object's path, then each star (owner, fleets, control and
+	/// routes) and the ships in hyperspace (by faction and route).
+	/// </summary>
+
+	static public string Show ()
+	{
+		StringBuilder sb = new StringBuilder();
+		UILabel[] labels = UnityEngine.Object.FindObjectsOfType<UILabel>();
+
+		for (int i = 0; i < labels.Length; ++i)
+		{
+			UILabel l = labels[i];
+			if (!l.enabled) continue;
+			string t = (l.text == null) ? "" : l.text.Replace("\n", "\\n");
+			sb.Append("label ").Append(LevelBuilder.Path(l.transform)).Append(": ").Append(t).Append('\n');
+		}
+
+		StarSystem[] stars = StarSystem.list.ToArray();
+		Array.Sort(stars, delegate(StarSystem x, StarSystem y) { return x.tno.uid.CompareTo(y.tno.uid); });
+
+		for (int i = 0; i < stars.Length; ++i)
+		{
+			StarSystem s = stars[i];
+			sb.Append("star ").Append(s.name).Append(" owner ").Append(s.ownerFaction != null ? s.ownerFaction.name : "none");
+			if (s.anomaly != StarSystem.Anomaly.None) sb.Append(" anomaly ").Append(s.anomaly);
+			sb.Append(" fleets");
+
+			for (int f = 0; f < s.fleets.size; ++f)
+			{
+				StarSystem.Fleet fl = s.fleets[f];
+				if (fl.size == 0 && fl.control == 0) continue;
+				sb.Append(' ').Append(fl.faction.name).Append(' ').Append(fl.size).Append(" ships control ").Append(fl.control);
+				if (fl.route != null) sb.Append(" to ").Append(fl.route.GetRemoteSystem(s).name);
+				sb.Append(';');
+			}
+
+			sb.Append(" routes");
+			for (int r = 0; r < s.routes.size; ++r) sb.Append(r == 0 ? " " : ", ").Append(s.routes[r].GetRemoteSystem(s).name);
+			sb.Append('\n');
+		}
+
+		Dictionary<string, int> ships = new Dictionary<string, int>();
+		List<string> order = new List<string>();
+
+		for (int i = 0; i < Hyperspace.ships.size; ++i)
+		{
+			Hyperspace.Ship sh = Hyperspace.ships[i];
+			string key = (sh.faction != null ? sh.faction.name : "?") + " " + sh.from.name + " -> " + sh.to.name;
+
+			if (!ships.ContainsKey(key))
+			{
+				ships[key] = 0;
+				order.Add(key);
+			}
+			ships[key] += sh.size;
+		}
+
+		for (int i = 0; i < order.Count; ++i) sb.Append("hyperspace ").Append(order[i]).Append(": ").Append(ships[order[i]]).Append(" ships\n");
+		return sb.ToString();
+	}
+}
