@@ -307,7 +307,8 @@ static public partial class LevelBuilder
 
 	/// <summary>
 	/// The first active object whose name or path ("UI Root/UI Camera/Exit") is this. Instances made from a list's
-	/// prefab are found first by what they show: a faction choice by its faction's name, a card by its card's name.
+	/// prefab are found first by what they show: a faction choice by its faction's name, a card by its card's name,
+	/// a channel list item as "Channel ID".
 	/// </summary>
 
 	static public GameObject Find (string name)
@@ -333,6 +334,8 @@ static public partial class LevelBuilder
 		if (gc != null && gc.card != null) return gc.card.name;
 		UICardSelection cs = go.GetComponent<UICardSelection>();
 		if (cs != null && cs.card != null) return cs.card.name;
+		UIChannelListItem ci = go.GetComponent<UIChannelListItem>();
+		if (ci != null && ci.isValid) return "Channel " + ci.id;
 		return null;
 	}
 

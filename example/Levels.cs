@@ -6,7 +6,7 @@ using TNet;
 static public partial class LevelBuilder
 {
 	/// <summary>
-	/// The lobby's channel list item prefab of the loaded Menu level (nothing in the game instantiates it yet).
+	/// The lobby's channel list item prefab of the loaded Menu level (the lobby's UIChannelList instantiates it).
 	/// </summary>
 
 	static public GameObject channelItemPrefab;
@@ -201,6 +201,7 @@ static public partial class LevelBuilder
 		item.playerLabel = Label("Players", item.gameObject, "");
 		item.mapLabel = Label("Map", item.gameObject, "");
 		channelItemPrefab = item.gameObject;
+		Add<UIChannelList>("Channels", lobby).itemPrefab = channelItemPrefab;
 
 		Button("Exit", main, "Exit", typeof(ExitButton));
 	}

@@ -45,7 +45,7 @@ static public class Program
 			}
 			else
 			{
-				Console.WriteLine("Usage: Example [Menu|Small|Medium|Large] [--seed N] [--players P] [--challenge C] [--type T]");
+				Console.WriteLine("Usage: Example [Menu|Small|Medium|Large] [--seed N] [--players P] [--challenge C] [--type T] [--restriction R]");
 				return 1;
 			}
 		}
@@ -76,6 +76,7 @@ static public class Program
 		else if (name == "--players") key = "Players";
 		else if (name == "--challenge") key = GameManager.challengeKey;
 		else if (name == "--type") key = GameManager.gameTypeKey;
+		else if (name == "--restriction") key = GameManager.restrictionKey;
 		if (key == null) return false;
 		PlayerPrefs.SetString(key, val);
 		return true;
@@ -130,6 +131,9 @@ static public class Program
 			case "join": return Join(rest);
 			case "leave": return Leave(rest);
 			case "say": return Say(rest);
+			case "host": return Host(rest);
+			case "open": return Open(rest);
+			case "take": return Take(rest);
 		}
 		return Deliver(cmd, rest);
 	}
@@ -153,6 +157,78 @@ static public class Program
 		mRemote.Remove(name);
 		TNet.TNServer.RemotePlayerLeave(p);
 		return true;
+	}
+
+	/// <summary>
+	/// The local player hosts a network game on a level, with a password or none, as the lobby's create-game screen
+	/// (not among the game's scripts) would: a new channel whose data is the version, host, restriction and challenge.
+	/// </summary>
+
+	static bool Host (string rest)
+	{
+		string[] w = rest.Split(new char[] { ' ' }, 2);
+		if (!TNManager.isConnected || !LevelBuilder.IsGameLevel(w[0])) return false;
+		string pass = (w.Length > 1) ? w[1] : "";
+		PlayerPrefs.SetString("Password", pass);
+		int id = Channel(TNManager.playerName, w[0], 65535, pass);
+		GameManager.gameType = GameManager.GameType.Multiplayer;
+		TNManager.JoinChannel(id, w[0], false, 65535, pass);
+		EngineLoop.Run(settle, frame);
+		return true;
+	}
+
+	/// <summary>
+	/// A remote player opens a game on a level ("open NAME LEVEL [LIMIT [PASSWORD]]") and its advert reaches the lobby.
+	/// </summary>
+
+	static bool Open (string rest)
+	{
+		string[] w = rest.Split(new char[] { ' ' }, 4);
+		int limit = 65535;
+		if (w.Length < 2 || !LevelBuilder.IsGameLevel(w[1]) || (w.Length > 2 && !int.TryParse(w[2], out limit))) return false;
+		string pass = (w.Length > 3) ? w[3] : null;
+		int id = Channel(w[0], w[1], limit, pass);
+		TNet.Player p = TNet.TNServer.RemotePlayerJoin(w[0], id);
+		if (p == null) return false;
+		mRemote[w[0]] = p;
+		bool locked = !string.IsNullOrEmpty(pass);
+		string text = string.Format(Localization.Get(locked ? "New Private Game" : "New Public Game"), w[0],
+			PlayerPrefs.GetString("Players", "3"), w[1]) + " [u][url=" + LobbyChat.EncodeInfo(id, w[1], locked) + "]" +
+			Localization.Get("Click to Join") + "[/url][/u]";
+		if (TNManager.isConnected && GameManager.onNotify != null) GameManager.onNotify(p.id, text);
+		return true;
+	}
+
+	/// <summary>
+	/// A remote player asks the local host for a faction ("take NAME FACTION"), as its faction choice would.
+	/// </summary>
+
+	static bool Take (string rest)
+	{
+		string[] w = rest.Split(new char[] { ' ' }, 2);
+		TNet.Player p;
+		if (w.Length < 2 || !TNManager.isHosting || !mRemote.TryGetValue(w[0], out p)) return false;
+
+		for (int i = 0; i < GameFaction.list.size; ++i)
+		{
+			if (GameFaction.list[i].name != w[1]) continue;
+			TNet.TNServer.RemoteSend(p, GameFaction.list[i].uid, "AddPlayer", p.id);
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A new channel on the server stand-in (the first free id above the lobby's 1) with the game's data.
+	/// </summary>
+
+	static int Channel (string host, string level, int limit, string pass)
+	{
+		int id = 2;
+		while (TNet.TNServer.FindChannel(id) != null) ++id;
+		string data = UIVersion.version + "\n" + host + "\n" + GameManager.restriction + "\n" + GameManager.challenge;
+		TNet.TNServer.CreateChannel(id, level, pass, limit, false, data);
+		return id;
 	}
 
 	/// <summary>

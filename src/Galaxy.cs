@@ -196,6 +196,7 @@ public class Galaxy : TNBehaviour
 		// never repeat a saved one.
 		if (mSeed == 0 || GameManager.isMenu) mSeed = GenerateRandomSeed();
 		GameManager.random.SetSeed((uint)mSeed);
+		center = Vector3.zero;
 
 		// Destroy all existing routes
 		HyperspaceRoute.RemoveAll();
