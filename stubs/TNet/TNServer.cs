@@ -130,7 +130,6 @@ namespace TNet
 		static public List<Call> sent = new List<Call>();
 
 		static int mNextID = 2;
-		static Dictionary<System.Type, Dictionary<string, MethodInfo>> mHandlers = new Dictionary<System.Type, Dictionary<string, MethodInfo>>();
 
 		/// <summary>
 		/// Server address the client shows (setting TNET_SERVER; default 127.0.0.1:5127). Nothing is reached there.
@@ -381,28 +380,22 @@ namespace TNet
 			}
 		}
 
+		/// <summary>
+		/// The named method taking 'count' parameters, or else the one taking none (the engine's lookup by name).
+		/// </summary>
+
 		static MethodInfo Handler (System.Type type, string method, int count)
 		{
-			Dictionary<string, MethodInfo> dict;
-			if (!mHandlers.TryGetValue(type, out dict)) mHandlers[type] = dict = new Dictionary<string, MethodInfo>();
-			string key = method + "/" + count;
-			MethodInfo best;
-			if (dict.TryGetValue(key, out best)) return best;
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			MethodInfo[] mis = Magic.Methods(type, method);
+			MethodInfo none = null;
 
-			for (System.Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			for (int i = 0; i < mis.Length; ++i)
 			{
-				MethodInfo[] mis = t.GetMethods(flags);
-
-				for (int i = 0; i < mis.Length; ++i)
-				{
-					if (mis[i].Name != method) continue;
-					int n = mis[i].GetParameters().Length;
-					if (n == count) return dict[key] = mis[i];
-					if (n == 0 && best == null) best = mis[i];
-				}
+				int n = mis[i].GetParameters().Length;
+				if (n == count) return mis[i];
+				if (n == 0 && none == null) none = mis[i];
 			}
-			return dict[key] = best;
+			return none;
 		}
 
 		/// <summary>

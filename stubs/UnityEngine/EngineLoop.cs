@@ -296,7 +296,7 @@ static public class EngineLoop
 			{
 				ParameterInfo[] ps = ms[m].GetParameters();
 				if (ps.Length == 0) { if (none == null) none = ms[m]; }
-				else if (hasValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
+				else if (hasValue && ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
 					pick = ms[m];
 			}
 

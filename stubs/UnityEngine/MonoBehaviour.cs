@@ -249,7 +249,7 @@ internal sealed class Magic
 					BindingFlags.Public | BindingFlags.NonPublic);
 
 				for (int i = 0; i < ms.Length; ++i)
-					if (ms[i].Name == name && ms[i].GetParameters().Length < 2 && !ms[i].IsGenericMethodDefinition)
+					if (ms[i].Name == name && !ms[i].IsGenericMethodDefinition)
 						list.Add(ms[i]);
 			}
 			result = list.ToArray();
