@@ -195,6 +195,7 @@ static public partial class LevelBuilder
 		UIPasswordWindow pw = Add<UIPasswordWindow>("Password", mUI);
 		pw.window = Hidden("Password Window", pw.gameObject, typeof(UIPanel)).GetComponent<UIPanel>();
 		pw.input = InputField("Password Input", pw.window.gameObject, pw.gameObject);
+		WindowButton("Close Password", pw.window.gameObject, "Back", null);
 
 		UIChannelListItem item = Make("Channel", mPrefabs, typeof(BoxCollider), typeof(UIButton), typeof(UIChannelListItem)).GetComponent<UIChannelListItem>();
 		item.infoLabel = Label("Host", item.gameObject, "");

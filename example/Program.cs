@@ -170,7 +170,7 @@ static public class Program
 		if (!TNManager.isConnected || !LevelBuilder.IsGameLevel(w[0])) return false;
 		string pass = (w.Length > 1) ? w[1] : "";
 		PlayerPrefs.SetString("Password", pass);
-		int id = Channel(TNManager.playerName, w[0], 65535, pass);
+		int id = Channel(TNManager.playerName, w[0], 65535, pass, GameManager.restriction.ToString(), GameManager.challenge.ToString());
 		GameManager.gameType = GameManager.GameType.Multiplayer;
 		TNManager.JoinChannel(id, w[0], false, 65535, pass);
 		EngineLoop.Run(settle, frame);
@@ -178,16 +178,20 @@ static public class Program
 	}
 
 	/// <summary>
-	/// A remote player opens a game on a level ("open NAME LEVEL [LIMIT [PASSWORD]]") and its advert reaches the lobby.
+	/// A remote player opens a game ("open NAME LEVEL [RESTRICTION] [CHALLENGE] [LIMIT [PASSWORD]]"; None and Normal
+	/// unless named) and advertises it to the players on the server.
 	/// </summary>
 
 	static bool Open (string rest)
 	{
-		string[] w = rest.Split(new char[] { ' ' }, 4);
-		int limit = 65535;
-		if (w.Length < 2 || !LevelBuilder.IsGameLevel(w[1]) || (w.Length > 2 && !int.TryParse(w[2], out limit))) return false;
-		string pass = (w.Length > 3) ? w[3] : null;
-		int id = Channel(w[0], w[1], limit, pass);
+		string[] w = rest.Split(' ');
+		int k = 2, limit = 65535;
+		if (w.Length < 2 || !LevelBuilder.IsGameLevel(w[1])) return false;
+		string restriction = Word(w, ref k, typeof(GameManager.Restriction)) ?? "None";
+		string challenge = Word(w, ref k, typeof(GameManager.Challenge)) ?? "Normal";
+		if (k < w.Length && !int.TryParse(w[k++], out limit)) return false;
+		string pass = (k < w.Length) ? string.Join(" ", w, k, w.Length - k) : null;
+		int id = Channel(w[0], w[1], limit, pass, restriction, challenge);
 		TNet.Player p = TNet.TNServer.RemotePlayerJoin(w[0], id);
 		if (p == null) return false;
 		mRemote[w[0]] = p;
@@ -195,9 +199,15 @@ static public class Program
 		string text = string.Format(Localization.Get(locked ? "New Private Game" : "New Public Game"), w[0],
 			PlayerPrefs.GetString("Players", "3"), w[1]) + " [u][url=" + LobbyChat.EncodeInfo(id, w[1], locked) + "]" +
 			Localization.Get("Click to Join") + "[/url][/u]";
-		if (TNManager.isConnected && GameManager.onNotify != null) GameManager.onNotify(p.id, text);
+		TNet.TNServer.Notify(p, text);
 		return true;
 	}
+
+	/// <summary>
+	/// The word at k if it names a value of the enum (k then moves past it), else null.
+	/// </summary>
+
+	static string Word (string[] w, ref int k, Type type) { return (k < w.Length && Enum.IsDefined(type, w[k])) ? w[k++] : null; }
 
 	/// <summary>
 	/// A remote player asks the local host for a faction ("take NAME FACTION"), as its faction choice would.
@@ -212,7 +222,7 @@ static public class Program
 		for (int i = 0; i < GameFaction.list.size; ++i)
 		{
 			if (GameFaction.list[i].name != w[1]) continue;
-			TNet.TNServer.RemoteSend(p, GameFaction.list[i].uid, "AddPlayer", p.id);
+			TNet.TNServer.RemoteSend(GameFaction.list[i].uid, "AddPlayer", p.id);
 			return true;
 		}
 		return false;
@@ -222,11 +232,11 @@ static public class Program
 	/// A new channel on the server stand-in (the first free id above the lobby's 1) with the game's data.
 	/// </summary>
 
-	static int Channel (string host, string level, int limit, string pass)
+	static int Channel (string host, string level, int limit, string pass, string restriction, string challenge)
 	{
 		int id = 2;
 		while (TNet.TNServer.FindChannel(id) != null) ++id;
-		string data = UIVersion.version + "\n" + host + "\n" + GameManager.restriction + "\n" + GameManager.challenge;
+		string data = UIVersion.version + "\n" + host + "\n" + restriction + "\n" + challenge;
 		TNet.TNServer.CreateChannel(id, level, pass, limit, false, data);
 		return id;
 	}
@@ -245,8 +255,8 @@ static public class Program
 		UIGameChat gc = UnityEngine.Object.FindObjectOfType<UIGameChat>();
 		LobbyChat lc = UnityEngine.Object.FindObjectOfType<LobbyChat>();
 
-		if (gc != null) TNet.TNServer.RemoteSend(p, gc.GetComponent<TNet.TNObject>().uid, "OnChat", p.id, text);
-		else if (lc != null) TNet.TNServer.RemoteSend(p, lc.tno.uid, "ChatMSG", p.id, text);
+		if (gc != null) TNet.TNServer.RemoteSend(gc.GetComponent<TNet.TNObject>().uid, "OnChat", p.id, text);
+		else if (lc != null) TNet.TNServer.RemoteSend(lc.tno.uid, "ChatMSG", p.id, text);
 		else return false;
 		return true;
 	}
@@ -262,9 +272,11 @@ static public class Program
 
 		string[] n = two ? Split(rest, cmd != "type") : new string[] { rest, null };
 		GameObject go = (n != null) ? LevelBuilder.Find(n[0]) : null;
+		Vector3 at = Vector3.zero;
+		if (go == null && cmd == "click") go = Line(rest, out at);
 		if (go == null) return false;
 
-		if (cmd == "click") return UICamera.Click(go);
+		if (cmd == "click") return UICamera.Click(go, at);
 		if (cmd == "rclick") return UICamera.RightClick(go);
 
 		if (cmd == "press")
@@ -291,6 +303,22 @@ static public class Program
 		UICamera.Press(go, true);
 		UICamera.Drag(go, new Vector2(b.x - a.x, b.y - a.y));
 		return UICamera.Drop(go, to);
+	}
+
+	/// <summary>
+	/// A line of a text list ("Lobby Lines 3": its third line): the list, and the middle of the line below its top.
+	/// </summary>
+
+	static GameObject Line (string rest, out Vector3 at)
+	{
+		at = Vector3.zero;
+		int sp = rest.LastIndexOf(' '), n = 0;
+		GameObject go = (sp > 0 && int.TryParse(rest.Substring(sp + 1), out n)) ? LevelBuilder.Find(rest.Substring(0, sp)) : null;
+		UITextList list = (go != null) ? go.GetComponent<UITextList>() : null;
+		if (list == null) return null;
+		UILabel label = list.textLabel;
+		at.y = -(n - 0.5f) * label.printedSize.y / label.text.Split('\n').Length;
+		return go;
 	}
 
 	/// <summary>

@@ -157,15 +157,25 @@ public class GameManager : TNBehaviour
 	{
 		get
 		{
-			Channel ch = TNManager.isInChannel ? TNServer.FindChannel(TNManager.channelID) : null;
-
-			if (ch != null && !string.IsNullOrEmpty(ch.data))
-			{
-				string[] parts = ch.data.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
-				int ver;
-				if (parts.Length == 4 && int.TryParse(parts[0], out ver)) return ver;
-			}
+			string[] parts = channelData;
+			int ver;
+			if (parts != null && int.TryParse(parts[0], out ver)) return ver;
 			return UIVersion.version;
+		}
+	}
+
+	/// <summary>
+	/// The four lines of the channel's data (version, host, restriction, challenge), or null.
+	/// </summary>
+
+	static string[] channelData
+	{
+		get
+		{
+			string data = TNManager.channelData;
+			if (string.IsNullOrEmpty(data)) return null;
+			string[] parts = data.Split(new char[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+			return (parts.Length == 4) ? parts : null;
 		}
 	}
 
@@ -186,18 +196,19 @@ public class GameManager : TNBehaviour
 		{
 			if (gameType < GameType.Multiplayer) gameType = GameType.Multiplayer;
 		}
-		else gameType = (GameType)ReadPref(gameTypeKey, typeof(GameType), (int)GameType.SinglePlayer);
-		mChallenge = (Challenge)ReadPref(challengeKey, typeof(Challenge), (int)Challenge.Normal);
-		mRestriction = (Restriction)ReadPref(restrictionKey, typeof(Restriction), (int)Restriction.None);
+		else gameType = (GameType)Parse(PlayerPrefs.GetString(gameTypeKey, ""), typeof(GameType), (int)GameType.SinglePlayer);
+
+		// A channel's game follows the rules its host chose
+		string[] data = channelData;
+		mChallenge = (Challenge)Parse((data != null) ? data[3] : PlayerPrefs.GetString(challengeKey, ""), typeof(Challenge), (int)Challenge.Normal);
+		mRestriction = (Restriction)Parse((data != null) ? data[2] : PlayerPrefs.GetString(restrictionKey, ""), typeof(Restriction), (int)Restriction.None);
 		gameStarted = isMenu;
 	}
 
 	void OnDestroy () { if (mInst == this) mInst = null; }
 
-	static int ReadPref (string key, System.Type type, int defVal)
+	static int Parse (string s, System.Type type, int defVal)
 	{
-		string s = PlayerPrefs.GetString(key, "");
-
 		if (!string.IsNullOrEmpty(s))
 		{
 			try
@@ -214,10 +225,13 @@ public class GameManager : TNBehaviour
 	/// Advertise something to every player connected to the server.
 	/// </summary>
 
-	static public void Notify (string text)
-	{
-		if (onNotify != null) onNotify(TNManager.playerID, text);
-	}
+	static public void Notify (string text) { TNManager.Notify(text); }
+
+	/// <summary>
+	/// Another player's notification has arrived from the server.
+	/// </summary>
+
+	void OnNetworkNotify (int playerID, string text) { if (onNotify != null) onNotify(playerID, text); }
 
 	/// <summary>
 	/// Pause the game (single player only).
@@ -235,7 +249,7 @@ public class GameManager : TNBehaviour
 	/// Remove a player from the game (host only).
 	/// </summary>
 
-	static public void Kick (Player p) { if (p != null) TNServer.Kick(p); }
+	static public void Kick (Player p) { if (p != null) TNManager.Kick(p); }
 
 	/// <summary>
 	/// The local player gives up: its faction is defeated. Once out of the game, this returns to the menu.

@@ -9,7 +9,7 @@ public class LobbyManagers : MonoBehaviour
 	static LobbyManagers mInst;
 
 	/// <summary>
-	/// Lobby shown while connected (chat, players and game list).
+	/// Lobby window shown while connected (chat, players and game list).
 	/// </summary>
 
 	public GameObject lobby;
@@ -30,18 +30,19 @@ public class LobbyManagers : MonoBehaviour
 	static public void EnableInternet () { Enable(); }
 
 	/// <summary>
-	/// Disconnect and hide the lobby (single player).
+	/// Disconnect and close the lobby (single player).
 	/// </summary>
 
 	static public void DisableAll ()
 	{
+		// Leaving the lobby's channel closes it already (LobbyChat goes back)
 		if (TNManager.isConnected) TNManager.Disconnect();
-		if (mInst != null) NGUITools.SetActive(mInst.lobby, false);
+		if (mInst != null && UIWindow.current == mInst.lobby.GetComponent<UIPanel>()) UIWindow.GoBack();
 	}
 
 	static void Enable ()
 	{
-		if (!TNManager.isConnected) TNManager.Connect(TNet.TNServer.address);
-		if (mInst != null) NGUITools.SetActive(mInst.lobby, true);
+		if (!TNManager.isConnected) TNManager.Connect(TNManager.serverAddress);
+		if (mInst != null) UIWindow.Show(mInst.lobby.GetComponent<UIPanel>());
 	}
 }

@@ -32,9 +32,11 @@ public class UIChannelList : MonoBehaviour
 		for (int i = transform.childCount; i > 0; ) Destroy(transform.GetChild(--i).gameObject);
 		if (!TNManager.isConnected) return;
 
-		for (int i = 0; i < TNServer.channels.size; ++i)
+		List<Channel> channels = TNManager.channels;
+
+		for (int i = 0; i < channels.size; ++i)
 		{
-			Channel ch = TNServer.channels[i];
+			Channel ch = channels[i];
 			if (string.IsNullOrEmpty(ch.data)) continue;
 			UIChannelListItem item = NGUITools.AddChild(gameObject, itemPrefab).GetComponent<UIChannelListItem>();
 			item.id = ch.id;

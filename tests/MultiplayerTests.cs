@@ -45,18 +45,20 @@ public class MultiplayerTests : GameTest
 		return sb.ToString();
 	}
 
-	/// <summary>Host a game on Small from the lobby; returns the advert that reached the server's players.</summary>
+	/// <summary>1-based number of the first line of the text list that holds the text.</summary>
+	int LineOf (string list, string text) { return Array.FindIndex(Lines(list).Split('\n'), l => l.Contains(text)) + 1; }
+
+	/// <summary>Host a game on Small from the lobby; returns the advert that a remote player in the lobby received.</summary>
 	string HostSmall (string restriction)
 	{
 		Load("Menu", "Seed", "1234", GameManager.restrictionKey, restriction);
 		Do("click Internet Lobby");
 		Wait(0.5f);
-		string advert = null;
-		GameManager.OnNotify hear = delegate(int id, string msg) { advert = msg; };
-		GameManager.onNotify += hear;
-		try { Do("host Small"); }
-		finally { GameManager.onNotify -= hear; }
-		return advert;
+		Do("join Zoe");
+		Do("host Small");
+		Do("leave Zoe");
+		string[] got = Array.FindAll(log.ToString().Split('\n'), l => l.StartsWith("[TNet] Zoe receives: "));
+		return (got.Length == 1) ? got[0].Substring(21).TrimEnd() : null;
 	}
 
 	[Fact]
@@ -79,35 +81,48 @@ public class MultiplayerTests : GameTest
 		Assert.Contains("Zed has left.", lines);
 		Assert.Equal("Alice\nGuest", Lines("Lobby Players"));
 
-		// A remote player's private game is advertised as a link; before any card is chosen it opens the ability window
+		// Remote players' games are advertised through the server as links; before any card is chosen a link opens
+		// the ability window
 		Do("open Dave Large 4 secret");
+		Do("open Erin Small Deathmatch Hard");
 		Assert.Contains("Dave started a new private game for 3 players on Large. [u][url=2|Large|True]", Lines("Lobby Lines"));
-		Do("click Lobby Lines");
+		Assert.Contains("Alice receives: Dave started", log.ToString());
+		Do("click Lobby Lines " + LineOf("Lobby Lines", "Dave started"));
 		Assert.Same(UIWindowSelector.abilityWindow, UIWindow.current);
 		Wait(0.1f);
 		Do("click Bribe");
 		Do("click Choose Ability");
 		Do("click Done");
 
-		// The password window refuses a wrong password, and joins with the right one
-		Do("click Lobby Lines");
+		// The password window refuses a wrong password; a line without a link does nothing
+		Do("click Lobby Lines " + LineOf("Lobby Lines", "Dave started"));
 		Do("type Password Input wrong");
 		Assert.Contains("Warning: Wrong password", Lines("Lobby Lines"));
+		Do("click Lobby Lines 1");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Do("click Lobby Lines");
-		Do("type Password Input secret");
-		Assert.Equal("Large", Application.loadedLevelName);
-		Assert.Equal(2, TNManager.channelID);
-		Assert.Equal(GameManager.GameType.Multiplayer, GameManager.gameType);
 
-		// Back in the menu the disconnect button disconnects and the lobby says so
+		// The click joins the game on the line hit, under the rules of its host, not the player's own (None, Normal)
+		Do("click Lobby Lines " + LineOf("Lobby Lines", "Erin started"));
+		Assert.Equal("Small", Application.loadedLevelName);
+		Assert.Equal(3, TNManager.channelID);
+		Assert.Equal(GameManager.GameType.Multiplayer, GameManager.gameType);
+		Assert.Equal(GameManager.Restriction.Deathmatch, GameManager.restriction);
+		Assert.Equal(GameManager.Challenge.Hard, GameManager.challenge);
+
+		// Back in the menu the disconnect button disconnects and closes the lobby; choosing a lobby again rejoins its chat
 		Load("Menu");
 		Do("click Internet Lobby");
 		Wait(0.1f);
+		UILabel chat = Find("Lobby Lines").GetComponent<UITextList>().textLabel;
 		Do("click Disconnect");
 		Assert.False(TNManager.isConnected);
-		Assert.EndsWith("Disconnected.[-]", Lines("Lobby Lines"));
-		Assert.Equal("", Lines("Lobby Players"));
+		Assert.Null(Find("Lobby"));
+		Assert.EndsWith("Disconnected.[-]", chat.text);
+		Do("click LAN Lobby");
+		Wait(0.5f);
+		Do("join Dan");
+		Do("say Dan hey");
+		Assert.EndsWith("You have joined the chat.[-]\n[AAAAAA]Dan has joined.[-]\n[AAAAAA]Dan:[-] hey", Lines("Lobby Lines"));
 	}
 
 	[Fact]
@@ -170,6 +185,8 @@ public class MultiplayerTests : GameTest
 		Do("take Bob Faction 2");
 		Wait(0.5f);
 		Assert.Equal(new int[] { TNManager.GetPlayer("Bob").id }, Faction("Faction 2").players.ToArray());
+		Player alice = TNManager.GetPlayer("Alice");
+		Assert.Contains(TNServer.sent.ToArray(), c => c.to == alice && c.uid == LevelBuilder.galaxyID && c.rfcID == 20);
 		Do("leave Bob");
 		Assert.Equal(0, Faction("Faction 2").players.size);
 
@@ -261,8 +278,10 @@ public class MultiplayerTests : GameTest
 		Do("click Channel 8");
 		Assert.Equal("Version Mismatch", Text(Find("Message Window"), "Title"));
 		Assert.Contains("version 100 of the game, and you have version 160", Text(Find("Message Window"), "Text"));
+		Do("click Close Message");
 		Do("click Channel 6");
 		Assert.NotNull(Find("Password Input"));
+		Do("click Close Password");
 		Do("click Channel 5");
 		Assert.Equal("Small", Application.loadedLevelName);
 		Assert.Equal(5, TNManager.channelID);
@@ -281,9 +300,9 @@ public class MultiplayerTests : GameTest
 			GameFaction f1 = Faction("Faction 1"), f2 = Faction("Faction 2"), f6 = Faction("Faction 6");
 			Assert.True(f1.canJoinFaction && f2.canJoinFaction, restrictions[i]);
 			Assert.False(f6.canJoinFaction);
-			TNServer.RemoteSend(null, f1.uid, "AddPlayer", 7);
-			TNServer.RemoteSend(null, f1.uid, "AddPlayer", 8);
-			TNServer.RemoteSend(null, f2.uid, "AddPlayer", 9);
+			TNServer.RemoteSend(f1.uid, "AddPlayer", 7);
+			TNServer.RemoteSend(f1.uid, "AddPlayer", 8);
+			TNServer.RemoteSend(f2.uid, "AddPlayer", 9);
 			Assert.Equal(second[i] ? 2 : 1, f1.players.size);
 			Assert.Equal(other[i] ? 1 : 0, f2.players.size);
 		}
@@ -294,13 +313,13 @@ public class MultiplayerTests : GameTest
 	{
 		Load("Small", "Seed", "1234");
 		uint a = StarSystem.list[0].tno.uid, b = StarSystem.list[1].tno.uid, c = StarSystem.list[2].tno.uid;
-		TNServer.RemoteSend(null, LevelBuilder.hyperspaceID, (byte)19, new byte[] { (byte)a, (byte)b, (byte)b, (byte)c });
+		TNServer.RemoteSend(LevelBuilder.hyperspaceID, (byte)19, new byte[] { (byte)a, (byte)b, (byte)b, (byte)c });
 		Wait(0.1f);
 		Assert.Equal(2, HyperspaceRoute.list.size);
 		Assert.NotNull(HyperspaceRoute.Get(StarSystem.Find(a), StarSystem.Find(b)));
 		Assert.NotNull(HyperspaceRoute.Get(StarSystem.Find(b), StarSystem.Find(c)));
 
-		TNServer.RemoteSend(null, LevelBuilder.hyperspaceID, (byte)18, new uint[] { c, a });
+		TNServer.RemoteSend(LevelBuilder.hyperspaceID, (byte)18, new uint[] { c, a });
 		Wait(0.1f);
 		Assert.Equal(1, HyperspaceRoute.list.size);
 		Assert.NotNull(HyperspaceRoute.Get(StarSystem.Find(a), StarSystem.Find(c)));

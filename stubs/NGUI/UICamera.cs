@@ -141,18 +141,20 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Left click: OnPress(true), OnPress(false), OnClick() with currentTouchID -1.
+	/// Left click: OnPress(true), OnPress(false), OnClick() with currentTouchID -1; the hit is the object's position
+	/// moved by the offset.
 	/// </summary>
-	static public bool Click (GameObject go) { return Tap(go, -1); }
+	static public bool Click (GameObject go, Vector3 offset = default(Vector3)) { return Tap(go, -1, offset); }
 
 	/// <summary>
 	/// Right click: the same as Click with currentTouchID -2.
 	/// </summary>
-	static public bool RightClick (GameObject go) { return Tap(go, -2); }
+	static public bool RightClick (GameObject go) { return Tap(go, -2, Vector3.zero); }
 
-	static bool Tap (GameObject go, int touchID)
+	static bool Tap (GameObject go, int touchID, Vector3 offset)
 	{
 		if (!Begin(go, touchID)) return false;
+		lastHit.point += offset;
 		mTouches = 1;
 		selectedObject = go;
 		Notify(go, "OnPress", true);

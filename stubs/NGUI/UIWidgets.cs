@@ -68,15 +68,18 @@ public class UILabel : UIWidget
 	}
 
 	/// <summary>
-	/// Target of the [url=...] link at the position. There is no layout: the first link of the text is taken.
+	/// Target of the first [url=...] link on the line at the position (lines run down from the label's position, one
+	/// glyph height each), or null.
 	/// </summary>
 	public string GetUrlAtPosition (Vector3 worldPos)
 	{
-		int start = (mText != null) ? mText.IndexOf("[url=") : -1;
+		string[] lines = (mText ?? "").Split('\n');
+		int i = Mathf.FloorToInt((cachedTransform.position.y - worldPos.y) / mGlyphHeight);
+		int start = (i >= 0 && i < lines.Length) ? lines[i].IndexOf("[url=") : -1;
 		if (start < 0) return null;
 		start += 5;
-		int end = mText.IndexOf(']', start);
-		return (end < 0) ? null : mText.Substring(start, end - start);
+		int end = lines[i].IndexOf(']', start);
+		return (end < 0) ? null : lines[i].Substring(start, end - start);
 	}
 }
 

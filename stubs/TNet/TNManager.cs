@@ -126,7 +126,25 @@ static public class TNManager
 	}
 
 	/// <summary>
-	/// Connect to the server (the in-process stand-in answers any address; TNServer.address is the one to show).
+	/// Address of the game server (setting TNET_SERVER; default 127.0.0.1:5127). The in-process stand-in answers instead.
+	/// </summary>
+
+	static public string serverAddress { get { return System.Environment.GetEnvironmentVariable("TNET_SERVER") ?? "127.0.0.1:5127"; } }
+
+	/// <summary>
+	/// The channels on the server (the lobby lists those with data).
+	/// </summary>
+
+	static public TNet.List<Channel> channels { get { return TNServer.channels; } }
+
+	/// <summary>
+	/// Data of this player's channel, set by its creator (null if none).
+	/// </summary>
+
+	static public string channelData { get { return (mChannel != null) ? mChannel.data : null; } }
+
+	/// <summary>
+	/// Connect to the server (the in-process stand-in answers any address).
 	/// A banned name stays disconnected.
 	/// </summary>
 
@@ -191,7 +209,7 @@ static public class TNManager
 			try { Application.LoadLevel(ch.level); }
 			finally { mJoining = false; }
 		}
-		TNServer.Replay(ch);
+		TNServer.Replay(ch, mPlayer);
 		TNServer.Broadcast("OnNetworkJoinChannel", true, null);
 	}
 
@@ -206,6 +224,18 @@ static public class TNManager
 		mChannel = null;
 		TNServer.Broadcast("OnNetworkLeaveChannel");
 	}
+
+	/// <summary>
+	/// Remove a player from the hosted channel.
+	/// </summary>
+
+	static public void Kick (Player p) { TNServer.Kick(p); }
+
+	/// <summary>
+	/// Send a text to every other player connected to the server.
+	/// </summary>
+
+	static public void Notify (string text) { if (mConnected) TNServer.Notify(player, text); }
 
 	/// <summary>
 	/// Close the hosted channel to new players.

@@ -16,10 +16,10 @@ namespace TNet
 	public class Call
 	{
 		/// <summary>
-		/// Sender and, for a delivered call, the remote receiver (null for a saved one).
+		/// Remote receiver of a delivered call (null for a saved one).
 		/// </summary>
 
-		public Player from, to;
+		public Player to;
 
 		/// <summary>
 		/// Id of the TNObject the call is for.
@@ -38,12 +38,6 @@ namespace TNet
 		/// </summary>
 
 		public string rfcName;
-
-		/// <summary>
-		/// Target the sender chose.
-		/// </summary>
-
-		public Target target;
 
 		/// <summary>
 		/// Arguments as sent.
@@ -132,12 +126,6 @@ namespace TNet
 		static int mNextID = 2;
 
 		/// <summary>
-		/// Server address the client shows (setting TNET_SERVER; default 127.0.0.1:5127). Nothing is reached there.
-		/// </summary>
-
-		static public string address { get { return System.Environment.GetEnvironmentVariable("TNET_SERVER") ?? "127.0.0.1:5127"; } }
-
-		/// <summary>
 		/// Admin key (setting TNET_ADMIN_KEY; unset: nobody becomes admin with it).
 		/// </summary>
 
@@ -210,6 +198,7 @@ namespace TNet
 			if (ch != null)
 			{
 				ch.players.Add(p);
+				Replay(ch, p);
 				if (ch == TNManager.channel) Broadcast("OnNetworkPlayerJoin", p);
 			}
 			return p;
@@ -229,23 +218,34 @@ namespace TNet
 		}
 
 		/// <summary>
-		/// Run the RFC with this id on the object here, as if the remote player had sent it.
+		/// Run the RFC with this id on the object here, as if a remote player had sent it.
 		/// </summary>
 
-		static public void RemoteSend (Player from, uint objectUid, byte rfcID, params object[] args) { Receive(objectUid, rfcID, null, args); }
+		static public void RemoteSend (uint objectUid, byte rfcID, params object[] args) { Receive(objectUid, rfcID, null, args); }
 
 		/// <summary>
-		/// Run the RFC with this method name on the object here, as if the remote player had sent it.
+		/// Run the RFC with this method name on the object here, as if a remote player had sent it.
 		/// </summary>
 
-		static public void RemoteSend (Player from, uint objectUid, string rfcName, params object[] args) { Receive(objectUid, 0, rfcName, args); }
+		static public void RemoteSend (uint objectUid, string rfcName, params object[] args) { Receive(objectUid, 0, rfcName, args); }
+
+		/// <summary>
+		/// A player's notification to every other player connected to the server: a remote one receives it (a line
+		/// "[TNet] NAME receives: TEXT"), the local one OnNetworkNotify(sender's id, text).
+		/// </summary>
+
+		static public void Notify (Player from, string text)
+		{
+			for (int i = 0; i < players.size; ++i) if (players[i] != from) Debug.Log("[TNet] " + players[i].name + " receives: " + text);
+			if (TNManager.isConnected && from != TNManager.player) Broadcast("OnNetworkNotify", from.id, text);
+		}
 
 		/// <summary>
 		/// Kick a remote player out of the local player's channel (only when the local player hosts it). The player stays
 		/// connected; OnNetworkPlayerLeave is announced.
 		/// </summary>
 
-		static public void Kick (Player p)
+		static internal void Kick (Player p)
 		{
 			Channel ch = TNManager.channel;
 			if (p == null || ch == null || p == TNManager.player || !TNManager.isHosting || !ch.players.Contains(p)) return;
@@ -289,7 +289,7 @@ namespace TNet
 			if (to != null)
 			{
 				if (to == me) obj.Call(id, name, args);
-				else if (ch != null && ch.players.Contains(to)) Deliver(new Call { from = me, to = to, uid = obj.uid, rfcID = id, rfcName = name, target = target, args = args });
+				else if (ch != null && ch.players.Contains(to)) Deliver(new Call { to = to, uid = obj.uid, rfcID = id, rfcName = name, args = args });
 				return;
 			}
 
@@ -297,7 +297,7 @@ namespace TNet
 			{
 				if (target == Target.AllSaved || target == Target.OthersSaved)
 				{
-					Call c = new Call { from = me, uid = obj.uid, rfcID = id, rfcName = name, target = target, args = args };
+					Call c = new Call { uid = obj.uid, rfcID = id, rfcName = name, args = args };
 					int i = 0;
 					for (; i < ch.saved.size; ++i) if (ch.saved[i].uid == c.uid && ch.saved[i].rfcID == id && ch.saved[i].rfcName == name) break;
 					if (i < ch.saved.size) ch.saved[i] = c;
@@ -308,7 +308,7 @@ namespace TNet
 				{
 					Player p = ch.players[i];
 					if (p != me && (target != Target.Host || p == ch.host))
-						Deliver(new Call { from = me, to = p, uid = obj.uid, rfcID = id, rfcName = name, target = target, args = args });
+						Deliver(new Call { to = p, uid = obj.uid, rfcID = id, rfcName = name, args = args });
 				}
 			}
 
@@ -323,13 +323,19 @@ namespace TNet
 		}
 
 		/// <summary>
-		/// Deliver the channel's saved calls to the local player who just joined.
+		/// Deliver the channel's saved calls to a player who just joined: run them here for the local player, or record
+		/// them as delivered to a remote one.
 		/// </summary>
 
-		static internal void Replay (Channel ch)
+		static internal void Replay (Channel ch, Player to)
 		{
 			Call[] calls = ch.saved.ToArray();
-			for (int i = 0; i < calls.Length; ++i) Receive(calls[i].uid, calls[i].rfcID, calls[i].rfcName, calls[i].args);
+
+			for (int i = 0; i < calls.Length; ++i)
+			{
+				if (to == TNManager.player) Receive(calls[i].uid, calls[i].rfcID, calls[i].rfcName, calls[i].args);
+				else Deliver(new Call { to = to, uid = calls[i].uid, rfcID = calls[i].rfcID, rfcName = calls[i].rfcName, args = calls[i].args });
+			}
 		}
 
 		/// <summary>
