@@ -14,11 +14,11 @@ using TNet;
 static public partial class LevelBuilder
 {
 	/// <summary>
-	/// Network ids: stars 1..32, then factions 33..38, then the level's other networked objects.
+	/// Network ids: factions 1..6, then stars 7..38, then the level's other networked objects.
 	/// </summary>
 
 	public const int starCount = 32;
-	public const uint factionID = 33, galaxyID = 39, hyperspaceID = 40, managerID = 41, gameChatID = 42, lobbyID = 43;
+	public const uint factionID = 1, starID = 7, galaxyID = 39, hyperspaceID = 40, managerID = 41, gameChatID = 42, lobbyID = 43;
 
 	/// <summary>
 	/// Layer of the UI objects (the UI camera's layer).
@@ -281,7 +281,7 @@ static public partial class LevelBuilder
 		for (int i = 1; i <= starCount; ++i)
 		{
 			GameObject s = Make("Star " + i, gx.starRoot);
-			Networked(s, (uint)i);
+			Networked(s, starID + (uint)i - 1);
 			s.AddComponent<SphereCollider>();
 			StarSystem sys = s.AddComponent<StarSystem>();
 			sys.combatParticles = Add<ParticleSystem>("Combat", s);

@@ -123,6 +123,9 @@ static public class Program
 			}
 			case "profile-server":
 			{
+				int version = UIVersion.version;
+				if (rest.Length > 0 && !int.TryParse(rest, out version)) return false;
+				ProfileServer.latestVersion = version;
 				string url = ProfileServer.Start(0);
 				Environment.SetEnvironmentVariable("UNITY_WWW_BASE", url);
 				Console.WriteLine("profile service at " + url);

@@ -283,8 +283,7 @@ public class Hyperspace : TNBehaviour
 
 					if (route)
 					{
-						// Uids are truncated to one byte here, so only uids up to 255 arrive
-						// intact.
+						// No uid is above 255 here (see canUseLargeUIDs above), so a byte holds each one.
 						list.Add((byte)route.s1.tno.uid);
 						list.Add((byte)route.s2.tno.uid);
 					}

@@ -1243,7 +1243,7 @@ public class StarSystem : TNBehaviour
 				{
 					isPurged = true;
 					fleet.size = 0;
-					tno.Send(13, Target.OthersSaved, (ushort)fleet.faction.uid, (ushort)0);
+					if (!GameManager.isMenu) tno.Send(13, Target.OthersSaved, (ushort)fleet.faction.uid, (ushort)0);
 				}
 			}
 		}

@@ -291,11 +291,11 @@ public class GameLevelTests : GameLevelTest
 		Assert.Contains("Propaganda", played);
 		Assert.True(Faction(2).ownedStars > 3);
 
-		// A card another faction plays where the player sees it is listed in its colour, then leaves the list
-		Star("Star 31").PlayCard(CardDeck.GetCard("Propaganda"), Faction(2), null, false);
+		// A card another faction (one with no card in play) plays where the player sees it is listed in its colour, then leaves the list
+		Star("Star 31").PlayCard(CardDeck.GetCard("Propaganda"), Faction(4), null, false);
 		Wait(0.5f);
 		UIGameCard shown = Card("Propaganda");
-		Assert.Same(Faction(2), shown.faction);
+		Assert.Same(Faction(4), shown.faction);
 		Assert.False(shown.ownedByPlayer || shown.canActivate);
 		Assert.Contains("Card Face/Title: Propaganda", Screen());
 		Wait(50f);

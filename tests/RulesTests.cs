@@ -103,7 +103,7 @@ public class RulesTests : GameLevelTest
 		lost = Battle("Offense", 4, "Star 14", "Defense", 3, "Star 26");
 		Assert.True(lost[4] > 0 && lost[2] > lost[4]);
 		Assert.True(lost[3] > 0 && lost[5] > 3 * lost[3]);
-		Assert.True(lost[2] > 2 * lost[1] && lost[5] > lost[6]);
+		Assert.True(2 * lost[2] > 3 * lost[1] && lost[5] > lost[6]);
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the game's profile web service (save.php, v4.php, export.php, up.php): a plain HTTP listener on this
+// Stand-in for the game's profile web service (save.php, v4.php, export.php): a plain HTTP listener on this
 // machine that keeps profiles in memory and answers ids. It checks no purchases and never grants the full version.
 
 using System;
@@ -85,7 +85,7 @@ static public class ProfileServer
 				string text = fail ? null : Answer(ctx.Request);
 				byte[] body = Encoding.UTF8.GetBytes(text ?? "error");
 				ctx.Response.StatusCode = (text != null) ? 200 : (fail ? 500 : 404);
-				ctx.Response.ContentType = text != null && text.StartsWith("<") ? "text/html" : "text/plain";
+				ctx.Response.ContentType = "text/plain";
 				ctx.Response.ContentLength64 = body.Length;
 				ctx.Response.OutputStream.Write(body, 0, body.Length);
 				ctx.Response.Close();
@@ -125,7 +125,6 @@ static public class ProfileServer
 			}
 			if (page == "v4.php") return latestVersion + "|1|";
 			if (page == "export.php") return (p != null && q["token"] != null && p["t"] == q["token"]) ? id.ToString() : "";
-			if (page == "up.php") return "<html><body><p>Profile " + id + ": no upgrade is sold here.</p></body></html>";
 		}
 		return null;
 	}

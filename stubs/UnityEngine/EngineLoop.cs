@@ -358,8 +358,14 @@ static public class Application
 	/// <summary>Requested frame rate (kept, not enforced).</summary>
 	static public int targetFrameRate = -1;
 
-	/// <summary>Reachability of the internet; a test may set it (default: local area network).</summary>
-	static public NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+	/// <summary>Reachability of the internet: the setting UNITY_INTERNET_REACHABILITY (default: local area network); a test may set it.</summary>
+	static public NetworkReachability internetReachability = Reachability(Environment.GetEnvironmentVariable("UNITY_INTERNET_REACHABILITY"));
+
+	static NetworkReachability Reachability (string setting)
+	{
+		NetworkReachability r;
+		return Enum.TryParse(setting, out r) ? r : NetworkReachability.ReachableViaLocalAreaNetwork;
+	}
 
 	/// <summary>Always true.</summary>
 	static public bool isPlaying { get { return true; } }
