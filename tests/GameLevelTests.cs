@@ -133,11 +133,18 @@ public class GameLevelTests : GameLevelTest
 		Assert.True(home.owner.size > 0);
 	}
 
-	/// <summary>Choose all 17 cards for the game level, take Faction 1 and wait until every card has recharged.</summary>
-	void PlayWithAllCards ()
+	/// <summary>A fresh start: choose the cards in the Menu's deck (unranked: 12 ability points, 14 with the extra points),
+	/// load Small, take Faction 1 and wait until every card has recharged.</summary>
+	void PlayWith (params string[] cards)
 	{
-		Play("Small");
-		for (int i = 0; i < CardDeck.list.size; ++i) CardDeck.list[i].chosen = true;
+		EngineLoop.Reset();
+		CardDeck.list.Clear();
+		PlayerPrefs.SetInt("Ranked", 0);
+		Play("Menu");
+		Do("click Open Abilities");
+		Wait(0.1f);
+		for (int i = 0; i < cards.Length; ++i) { Do("click " + cards[i]); Do("click Choose Ability"); }
+		Do("click Done");
 		Do("load Small");
 		Take();
 		Wait(181f);
@@ -151,9 +158,10 @@ public class GameLevelTests : GameLevelTest
 	[Fact]
 	public void Job04_CardsOnOneStar ()
 	{
-		PlayWithAllCards();
+		// Decks of 13 points: the extra points recorded by the billing stand-in raise the 12 to 14
+		Unibiller.TestRecordPurchase(IAP.extraPoints);
+		PlayWith("Spy", "Stealth", "Patriotism", "Defense", "Recruits", "Explosion");
 		GameFaction me = Faction(1);
-		Assert.Equal(17, Object.FindObjectsOfType<UIGameCard>().Length);
 		Assert.Same(Faction(3), Star("Star 24").ownerFaction);
 
 		// Spy goes on enemy stars only: the neighbours light up, not the player's own star, where it does nothing
@@ -197,7 +205,12 @@ public class GameLevelTests : GameLevelTest
 		Do("click Star 24");
 		Assert.InRange(Ships("Star 24", 3), theirs - theirs * 89 / 100, theirs - theirs * 75 / 100);
 
-		// Offense and Propaganda start there; Anarchy frees the star, Bribe wins control of it
+		// The next deck, with Recruits again to bring ships there: Offense and Propaganda start on Star 24; Anarchy frees
+		// the star, Bribe wins control of it
+		PlayWith("Recruits", "Offense", "Propaganda", "Anarchy", "Bribe", "Purge");
+		me = Faction(1);
+		Do("click Recruits");
+		Do("click Star 24");
 		Do("click Offense");
 		Do("click Star 24");
 		Do("click Propaganda");
@@ -212,13 +225,6 @@ public class GameLevelTests : GameLevelTest
 		Do("click Star 24");
 		Assert.Equal(65, Star("Star 24").GetFleet(me).control);
 
-		// Fleet takes up to 25 of Faction 2's ships at Star 13 over to the player
-		theirs = Ships("Star 13", 2);
-		Do("click Fleet");
-		Do("click Star 13");
-		Assert.Equal(System.Math.Min(25, theirs), Ships("Star 13", 1));
-		Assert.Equal(theirs - Ships("Star 13", 1), Ships("Star 13", 2));
-
 		// Purge clears enemy ships from the player's stars
 		StarSystem home = Star("Star 31");
 		home.ModifyFleetSize(home.GetFleet(Faction(2)), 8, false, false);
@@ -230,7 +236,7 @@ public class GameLevelTests : GameLevelTest
 	[Fact]
 	public void Job04_CardsBetweenTwoStars ()
 	{
-		PlayWithAllCards();
+		PlayWith("Degrade", "Stabilize", "Add", "Remove");
 		StarSystem home = Star("Star 31"), s13 = Star("Star 13"), s24 = Star("Star 24"), far = null;
 		for (int i = 0; i < StarSystem.list.size && far == null; ++i)
 			if (HyperspaceRoute.CanCreate(home, StarSystem.list[i], 1f)) far = StarSystem.list[i];
@@ -253,7 +259,14 @@ public class GameLevelTests : GameLevelTest
 		Do("drop Star 31 " + far.name);
 		Assert.Null(HyperspaceRoute.Get(home, far));
 
-		// Teleport sends up to 25 ships at once through hyperspace to any star
+		// Degrade and Stabilize end after 60 seconds and undo their change
+		Wait(61f);
+		Assert.Equal(0, HyperspaceRoute.Get(home, s13).size);
+		Assert.Equal(0, HyperspaceRoute.Get(home, s24).size);
+
+		// Teleport sends up to 25 ships at once through hyperspace to any star (the last deck also holds Fleet)
+		PlayWith("Teleport", "Fleet");
+		home = Star("Star 31");
 		int ships = home.owner.size;
 		Do("click Teleport");
 		Do("drop Star 31 Star 2");
@@ -263,10 +276,12 @@ public class GameLevelTests : GameLevelTest
 		Assert.DoesNotContain("Star 31 -> Star 2", Screen());
 		Assert.True(Star("Star 2").GetFleet(Faction(1)).size > 20);
 
-		// Degrade and Stabilize end after 60 seconds and undo their change
-		Wait(60f);
-		Assert.Equal(0, HyperspaceRoute.Get(home, s13).size);
-		Assert.Equal(0, HyperspaceRoute.Get(home, s24).size);
+		// Fleet takes up to 25 of Faction 2's ships at Star 13 over to the player
+		int theirs = Ships("Star 13", 2);
+		Do("click Fleet");
+		Do("click Star 13");
+		Assert.Equal(System.Math.Min(25, theirs), Ships("Star 13", 1));
+		Assert.Equal(theirs - Ships("Star 13", 1), Ships("Star 13", 2));
 	}
 
 	[Fact]

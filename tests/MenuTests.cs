@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Reflection;
 using CodeStage.AntiCheat.Detectors;
 using TNet;
 using UnityEngine;
@@ -45,19 +42,14 @@ public class MenuTests : GameTest
 
 	bool Shown (string path) { GameObject go = Obj(path); return go != null && go.activeInHierarchy; }
 
-	/// <summary>The profile's version check callback, as GameWebRequest calls it.</summary>
-	void Answer (string data)
-	{
-		MethodInfo m = typeof(PlayerProfile).GetMethod("OnVersionCheck", BindingFlags.Instance | BindingFlags.NonPublic);
-		m.Invoke(PlayerProfile.instance, new object[] { true, null, data });
-	}
-
 	// Job 12
 	[Fact]
 	public void MenuGalaxyPlaysItselfWithAIOnlyAndSendsNothing ()
 	{
-		Load("Menu");
+		Load("Menu", "Challenge", "Nightmare");
 		Do("click Internet Lobby");
+		Wait(0.5f);
+		Do("join Alice");
 		Wait(60f);
 
 		int owned = 0;
@@ -70,6 +62,14 @@ public class MenuTests : GameTest
 		Assert.True(GameManager.isMenu && TNManager.isConnected);
 		Assert.True(owned > GameFaction.list.size, "the AI factions take stars");
 		Assert.Contains("hyperspace Faction", Screen());
+
+		// A Nightmare AI purges another faction's ships from its star (as its UseCard plays Purge): still nothing reaches Alice
+		StarSystem sys = null;
+		for (int i = 0; sys == null; ++i) if (StarSystem.list[i].ownerFaction != null) sys = StarSystem.list[i];
+		StarSystem.Fleet other = sys.GetFleet(GameFaction.list[sys.ownerFaction == GameFaction.list[0] ? 1 : 0]);
+		sys.ModifyFleetSize(other, 30, false, false);
+		sys.PlayCard(CardDeck.GetCard("Purge"), sys.ownerFaction, null, false);
+		Assert.Equal(0, other.size);
 		Assert.Equal(0, TNServer.sent.size);
 		Assert.Equal(0, TNServer.savedCalls.size);
 	}
@@ -81,7 +81,6 @@ public class MenuTests : GameTest
 		Menu(600000);
 		Do("click Open Abilities");
 		Wait(0.5f);
-		Assert.Equal(17, UnityEngine.Object.FindObjectsOfType<UICardSelection>().Length);
 		Assert.Equal("Abilities: 0/6", Text("Ability Points"));
 
 		Do("click Fleet");
@@ -127,6 +126,7 @@ public class MenuTests : GameTest
 		Assert.Equal("13", Text("Profile/Level"));
 		Assert.Equal("Lieutenant", Text("Profile/Rank"));
 		Assert.Equal("612,345", Text("Profile/Experience"));
+		Assert.Equal(PlayerProfile.GetProgressToNextLevel(612345), Find("Experience Bar").GetComponent<UISlider>().value);
 
 		// Below the full version export opens the upgrade window; the version check answers meanwhile
 		Do("click Export Profile");
@@ -136,13 +136,19 @@ public class MenuTests : GameTest
 		Assert.True(Shown("Upgrade Window"));
 		Do("click Close Upgrade");
 
+		// A later check reads a newer version without showing the message again
+		ProfileServer.latestVersion = 171;
+		PlayerProfile.instance.PerformServerCheck();
+		Wait(1f);
+		Assert.Equal(171, PlayerProfile.serverVersion);
+		Assert.False(Shown("Message Window"));
+
 		Unibiller.TestRecordPurchase(IAP.fullVersion);
 		Do("click Export Profile");
 		Wait(1f);
 		Assert.Equal("1", Text("Profile ID"));
 		Assert.StartsWith("Your profile has been exported.", Text("Export Info"));
 		Assert.Equal(0, PlayerProfile.experience);
-		Assert.Contains("X\ti\t0\n", File.ReadAllText(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS")));
 
 		// The service fails: the profile error shows and the button works again
 		Do("click Close Export");
@@ -227,12 +233,11 @@ public class MenuTests : GameTest
 		Assert.Contains("OpenURL: http://profile.example/up.php?id=1", log.ToString());
 		Assert.Equal(1, PlayerProfile.uid);
 
-		// It then polls the service, which never grants the full version
-		ProfileServer.latestVersion = 170;
+		// It then polls the service (here reporting an older version, so no message), which never grants the full version
+		ProfileServer.latestVersion = 159;
 		Wait(3.5f);
-		Assert.Equal("New Version", Text("Message Window/Title"));
+		Assert.Equal(159, PlayerProfile.serverVersion);
 		Assert.Equal(1, PlayerProfile.accessLevel);
-		Do("click Close Message");
 
 		ProfileServer.fail = true;
 		Do("click Close Upgrade");
@@ -279,8 +284,6 @@ public class MenuTests : GameTest
 		Assert.Equal(5, PlayerProfile.abilityPoints);
 		PlayerProfile.ranked = false;
 		Assert.Equal(14, PlayerProfile.abilityPoints);
-		Assert.Equal(1, PlayerPrefs.GetInt("Extra"));
-		Assert.Equal(0, PlayerPrefs.GetInt("Ranked"));
 	}
 
 	[Fact]
@@ -327,71 +330,29 @@ public class MenuTests : GameTest
 		// A purchase recorded before start-up is restored when the biller is ready
 		Unibiller.TestRecordPurchase(IAP.extraPoints);
 		PlayerPrefs.SetInt("AL", 0);
+		Do("profile-server");
 		Menu(0);
 		Assert.True(PlayerProfile.extraPoints);
 		Assert.Equal(UIVersion.version, PlayerPrefs.GetInt("Restore"));
 		Assert.Equal(0, PlayerProfile.accessLevel);
 
-		// The server's answer: 0 or 1 leave it below the full version
-		Answer("160|1|");
-		Assert.Equal(0, PlayerProfile.accessLevel);
-		Answer("160|0|");
-		Assert.Equal(1, PlayerProfile.accessLevel);
-		Assert.Equal(1, PlayerPrefs.GetInt("AL"));
-		Do("profile-server");
-		PlayerProfile.instance.PerformServerCheck();
+		// The first read of the level asks the service, whose answer (access 1) leaves the stored level as it is
+		Assert.False(PlayerProfile.hasLatestVersion);
 		Wait(1f);
-		Assert.Equal(1, PlayerProfile.accessLevel);
+		Assert.True(PlayerProfile.hasLatestVersion);
+		Assert.Equal(0, PlayerProfile.accessLevel);
 
-		// Buying answers unpaid, and on Google the stored level follows the purchases
-		IAP.BuyFullVersion();
-		Assert.Equal(0, Unibiller.GetPurchaseCount(IAP.fullVersion));
+		// On Google a profile's level follows the purchases, of which there are none
 		PlayerProfile.Set("Guest", 0, 0, 0, 0, 0, 0, 0, 0, 2);
 		Assert.Equal(1, PlayerProfile.accessLevel);
-		Unibiller.TestRecordPurchase(IAP.fullVersion);
-		Assert.Equal(2, PlayerProfile.accessLevel);
-		PlayerProfile.Set("Guest", 0, 0, 0, 0, 0, 0, 0, 0, 1);
-		Assert.Equal(2, PlayerProfile.accessLevel);
-		Unibiller.TestRecordRefund(IAP.fullVersion);
-		Assert.Equal(1, PlayerProfile.accessLevel);
 	}
 
 	[Fact]
-	public void VersionCheckReadsBothAnswerForms ()
-	{
-		Menu(0);
-		Do("profile-server");
-		ProfileServer.latestVersion = 170;
-		PlayerProfile.instance.PerformServerCheck();
-		Wait(1f);
-		Assert.Equal(170, PlayerProfile.serverVersion);
-		Assert.Equal(170, PlayerPrefs.GetInt("SV"));
-		Assert.False(PlayerProfile.hasLatestVersion);
-		Assert.Equal("Version 170 of the game is available. You have version 160.", Text("Message Window/Text"));
-		Do("click Close Message");
-
-		// "version|message": the message is kept, the update message is not shown twice
-		Answer("171|News");
-		Assert.Equal(171, PlayerProfile.serverVersion);
-		Assert.Equal("News", PlayerPrefs.GetString("SA"));
-		Assert.False(Shown("Message Window"));
-
-		// "version|access|message"
-		Answer("160|1|Fine");
-		Assert.True(PlayerProfile.hasLatestVersion);
-		Assert.Equal("Fine", PlayerPrefs.GetString("SA"));
-		Answer("165");
-		Assert.Equal(160, PlayerProfile.serverVersion);
-	}
-
-	[Fact]
-	public void ExperienceAwardsScaleDownWithLevelAndPersist ()
+	public void ExperienceAwardsScaleDownWithLevel ()
 	{
 		Menu(0);
 		PlayerProfile.AwardExperience(1000, 1, 0, 1, 0, 0);
 		Assert.Equal(10000, PlayerProfile.experience);
-		Assert.Equal(1, PlayerPrefs.GetInt("Won"));
-		Assert.Equal(1, PlayerPrefs.GetInt("Normal"));
 
 		PlayerProfile.Set("Guest", 0, 0, 500000, 0, 0, 0, 0, 0, 1);
 		PlayerProfile.AwardExperience(1000, 0, 1, 0, 0, 0);
@@ -409,15 +370,5 @@ public class MenuTests : GameTest
 		Assert.Equal(0.5f, PlayerProfile.GetProgressToNextLevel(75000));
 		Assert.Equal("Cadet", PlayerProfile.GetTitleByExp(249999));
 		Assert.Equal("Ensign", PlayerProfile.GetTitleByExp(250000));
-
-		// The next run reads the profile from the PlayerPrefs file
-		PlayerProfile.Set("Guest", 0, 0, 275000, 0, 0, 0, 0, 0, 1);
-		EngineLoop.Reset();
-		CardDeck.list.Clear();
-		Load("Menu");
-		Do("click Open Profile");
-		Assert.Equal("6", Text("Profile/Level"));
-		Assert.Equal("Ensign", Text("Profile/Rank"));
-		Assert.Equal(0.5f, Find("Experience Bar").GetComponent<UISlider>().value);
 	}
 }

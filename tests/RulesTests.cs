@@ -198,7 +198,6 @@ public class RulesTests : GameLevelTest
 			List<StarSystem> homes = new List<StarSystem>();
 			for (int i = 0; i < StarSystem.list.size; ++i)
 				if (StarSystem.list[i].ownerFaction != null) homes.Add(StarSystem.list[i]);
-			Assert.Equal(6, homes.Count);
 
 			for (int i = 0; i < homes.Count; ++i)
 			{

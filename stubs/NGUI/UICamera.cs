@@ -187,17 +187,6 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Select (OnSelect(true)) or deselect (OnSelect(false)) the object.
-	/// </summary>
-	static public bool Select (GameObject go, bool selected)
-	{
-		if (go == null) return false;
-		if (selected) selectedObject = go;
-		else if (selectedObject == go) selectedObject = null;
-		return true;
-	}
-
-	/// <summary>
 	/// Type the text into the input and submit it: UIInput.current is the input while OnSubmit runs on the
 	/// behaviours of its object (or of its eventReceiver).
 	/// </summary>
@@ -225,40 +214,17 @@ public class UIEventListener : MonoBehaviour
 	public delegate void BoolDelegate (GameObject go, bool state);
 
 	/// <summary>
-	/// Event with a drag delta.
-	/// </summary>
-	public delegate void VectorDelegate (GameObject go, Vector2 delta);
-
-	/// <summary>
-	/// Event with another object.
-	/// </summary>
-	public delegate void ObjectDelegate (GameObject go, GameObject obj);
-
-	/// <summary>
 	/// Called on OnClick.
 	/// </summary>
 	public VoidDelegate onClick;
 
 	/// <summary>
-	/// Called on OnPress and OnSelect.
+	/// Called on OnSelect.
 	/// </summary>
-	public BoolDelegate onPress, onSelect;
-
-	/// <summary>
-	/// Called on OnDrag.
-	/// </summary>
-	public VectorDelegate onDrag;
-
-	/// <summary>
-	/// Called on OnDrop (with the dropped object).
-	/// </summary>
-	public ObjectDelegate onDrop;
+	public BoolDelegate onSelect;
 
 	void OnClick () { if (onClick != null) onClick(gameObject); }
-	void OnPress (bool pressed) { if (onPress != null) onPress(gameObject, pressed); }
 	void OnSelect (bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
-	void OnDrag (Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
-	void OnDrop (GameObject go) { if (onDrop != null) onDrop(gameObject, go); }
 
 	/// <summary>
 	/// The object's listener, added if missing.

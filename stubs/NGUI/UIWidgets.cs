@@ -205,24 +205,14 @@ public class UITextList : MonoBehaviour
 }
 
 /// <summary>
-/// Lays its active children out in a row or a column.
+/// Lays its active children out in a row.
 /// </summary>
 public class UIGrid : MonoBehaviour
 {
 	/// <summary>
-	/// Row (Horizontal) or column (Vertical, downward).
+	/// Cell width in pixels.
 	/// </summary>
-	public enum Arrangement { Horizontal, Vertical }
-
-	/// <summary>
-	/// Row or column.
-	/// </summary>
-	public Arrangement arrangement = Arrangement.Horizontal;
-
-	/// <summary>
-	/// Cell size in pixels.
-	/// </summary>
-	public float cellWidth = 200f, cellHeight = 200f;
+	public float cellWidth = 200f;
 
 	/// <summary>
 	/// Place the active children one cell apart, in child order.
@@ -236,8 +226,7 @@ public class UIGrid : MonoBehaviour
 			Transform c = t.GetChild(i);
 			if (!c.gameObject.activeSelf) continue;
 			float z = c.localPosition.z;
-			c.localPosition = (arrangement == Arrangement.Horizontal) ?
-				new Vector3(cellWidth * n, 0f, z) : new Vector3(0f, -cellHeight * n, z);
+			c.localPosition = new Vector3(cellWidth * n, 0f, z);
 			++n;
 		}
 	}

@@ -68,17 +68,8 @@ public class Camera : Behaviour
 
 public class Animation : Behaviour
 {
-	[NonSerialized] double mUntil = -1.0;
-
 	/// <summary>Starts the (invisible) animation.</summary>
-	public bool Play ()
-	{
-		mUntil = EngineLoop.mTime + 0.5;
-		return true;
-	}
-
-	/// <summary>True while the animation plays.</summary>
-	public bool isPlaying { get { return EngineLoop.mTime < mUntil; } }
+	public bool Play () { return true; }
 }
 
 /// <summary>
@@ -227,9 +218,6 @@ public class ParticleSystem : Component
 		mPlaying = true;
 		mStart = EngineLoop.mTime;
 	}
-
-	/// <summary>Stops emitting; live particles run out.</summary>
-	public void Stop () { mPlaying = false; }
 
 	/// <summary>Emits particles at once.</summary>
 	public void Emit (int count)

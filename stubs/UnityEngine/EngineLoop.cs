@@ -280,7 +280,7 @@ static public class EngineLoop
 		obj.mDestroyed = true;
 	}
 
-	static internal void Send (GameObject go, string method, object value, bool hasValue, bool children)
+	static internal void Send (GameObject go, string method, object value, bool hasValue)
 	{
 		if (go.mDestroyed || !go.activeInHierarchy) return;
 		Component[] comps = go.mComps.ToArray();
@@ -303,10 +303,6 @@ static public class EngineLoop
 			if (pick != null) Call(mb, pick, new object[] { value });
 			else if (none != null) Call(mb, none);
 		}
-
-		if (!children) return;
-		Transform[] list = go.mTrans.mChildren.ToArray();
-		for (int i = 0; i < list.Length; ++i) Send(list[i].mGo, method, value, hasValue, true);
 	}
 }
 
@@ -333,9 +329,6 @@ static public class Time
 
 	/// <summary>Scaled time since the last level load.</summary>
 	static public float timeSinceLevelLoad { get { return (float)EngineLoop.mLevelTime; } }
-
-	/// <summary>Number of frames stepped.</summary>
-	static public int frameCount { get { return EngineLoop.mFrame; } }
 }
 
 /// <summary>

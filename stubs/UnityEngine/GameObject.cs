@@ -170,31 +170,13 @@ public sealed class GameObject : Object
 	}
 
 	/// <summary>Calls the named method (no argument) on every behaviour of this object.</summary>
-	public void SendMessage (string methodName) { EngineLoop.Send(this, methodName, null, false, false); }
+	public void SendMessage (string methodName) { EngineLoop.Send(this, methodName, null, false); }
 
 	/// <summary>Calls the named method on every behaviour of this object, with the value if it takes one.</summary>
-	public void SendMessage (string methodName, object value) { EngineLoop.Send(this, methodName, value, true, false); }
-
-	/// <summary>SendMessage on this object and all its children.</summary>
-	public void BroadcastMessage (string methodName) { EngineLoop.Send(this, methodName, null, false, true); }
-
-	/// <summary>SendMessage on this object and all its children, with a value.</summary>
-	public void BroadcastMessage (string methodName, object value) { EngineLoop.Send(this, methodName, value, true, true); }
-
-	/// <summary>The Animation component, or null.</summary>
-	public Animation animation { get { return GetComponent<Animation>(); } }
-
-	/// <summary>The Collider component, or null.</summary>
-	public Collider collider { get { return GetComponent<Collider>(); } }
-
-	/// <summary>The Camera component, or null.</summary>
-	public Camera camera { get { return GetComponent<Camera>(); } }
+	public void SendMessage (string methodName, object value) { EngineLoop.Send(this, methodName, value, true); }
 
 	/// <summary>The ParticleSystem component, or null.</summary>
 	public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-
-	/// <summary>The Renderer component, or null.</summary>
-	public Renderer renderer { get { return GetComponent<Renderer>(); } }
 }
 
 /// <summary>
@@ -220,26 +202,11 @@ public class Component : Object
 	/// <summary>First component of type T on the same object, or null.</summary>
 	public T GetComponent<T> () where T : Component { return mGo.GetComponent<T>(); }
 
-	/// <summary>First component of the given type on the same object, or null.</summary>
-	public Component GetComponent (Type type) { return mGo.GetComponent(type); }
-
 	/// <summary>All components of type T on the same object.</summary>
 	public T[] GetComponents<T> () where T : Component { return mGo.GetComponents<T>(); }
 
-	/// <summary>First component of type T on the object or an active child.</summary>
-	public T GetComponentInChildren<T> () where T : Component { return mGo.GetComponentInChildren<T>(); }
-
-	/// <summary>Components of type T on the object and its children.</summary>
-	public T[] GetComponentsInChildren<T> (bool includeInactive = false) where T : Component
-	{
-		return mGo.GetComponentsInChildren<T>(includeInactive);
-	}
-
 	/// <summary>SendMessage on the game object.</summary>
 	public void SendMessage (string methodName) { mGo.SendMessage(methodName); }
-
-	/// <summary>SendMessage on the game object, with a value.</summary>
-	public void SendMessage (string methodName, object value) { mGo.SendMessage(methodName, value); }
 
 	/// <summary>The Animation component, or null.</summary>
 	public Animation animation { get { return mGo.GetComponent<Animation>(); } }
@@ -252,9 +219,6 @@ public class Component : Object
 
 	/// <summary>The ParticleSystem component, or null.</summary>
 	public ParticleSystem particleSystem { get { return mGo.GetComponent<ParticleSystem>(); } }
-
-	/// <summary>The Renderer component, or null.</summary>
-	public Renderer renderer { get { return mGo.GetComponent<Renderer>(); } }
 }
 
 /// <summary>

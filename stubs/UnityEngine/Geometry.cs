@@ -28,8 +28,6 @@ public struct Color
 	static public Color green { get { return new Color(0f, 1f, 0f, 1f); } }
 	/// <summary>Named colors.</summary>
 	static public Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-	/// <summary>Named colors.</summary>
-	static public Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
 	/// <summary>Linear interpolation, t clamped to 0..1.</summary>
 	static public Color Lerp (Color x, Color y, float t)
@@ -37,21 +35,6 @@ public struct Color
 		t = Mathf.Clamp01(t);
 		return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
 	}
-
-	/// <summary>Component-wise product.</summary>
-	static public Color operator * (Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
-
-	/// <summary>Scaling.</summary>
-	static public Color operator * (Color x, float f) { return new Color(x.r * f, x.g * f, x.b * f, x.a * f); }
-
-	/// <summary>Nearly equal.</summary>
-	static public bool operator == (Color x, Color y)
-	{
-		return Math.Abs(x.r - y.r) < 1e-5f && Math.Abs(x.g - y.g) < 1e-5f && Math.Abs(x.b - y.b) < 1e-5f && Math.Abs(x.a - y.a) < 1e-5f;
-	}
-
-	/// <summary>Not nearly equal.</summary>
-	static public bool operator != (Color x, Color y) { return !(x == y); }
 }
 
 /// <summary>
@@ -91,9 +74,6 @@ public struct Bounds
 
 	/// <summary>Half the size.</summary>
 	public Vector3 extents { get { return mExtents; } set { mExtents = value; } }
-
-	/// <summary>Size.</summary>
-	public Vector3 size { get { return mExtents * 2f; } }
 
 	/// <summary>Smallest corner.</summary>
 	public Vector3 min { get { return mCenter - mExtents; } }
@@ -181,15 +161,6 @@ public struct Keyframe
 
 	/// <summary>Key with flat tangents.</summary>
 	public Keyframe (float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
-
-	/// <summary>Key with the given tangents.</summary>
-	public Keyframe (float time, float value, float inTangent, float outTangent)
-	{
-		this.time = time;
-		this.value = value;
-		this.inTangent = inTangent;
-		this.outTangent = outTangent;
-	}
 }
 
 /// <summary>

@@ -19,9 +19,6 @@ public struct Vector2
 	/// <summary>(0, 0)</summary>
 	static public Vector2 zero { get { return new Vector2(0f, 0f); } }
 
-	/// <summary>(1, 1)</summary>
-	static public Vector2 one { get { return new Vector2(1f, 1f); } }
-
 	/// <summary>Length.</summary>
 	public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 
@@ -167,9 +164,6 @@ public struct Vector4
 {
 	/// <summary>Components.</summary>
 	public float x, y, z, w;
-
-	/// <summary>Vector of the given components.</summary>
-	public Vector4 (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 }
 
 /// <summary>
@@ -335,9 +329,6 @@ static public class Mathf
 	/// <summary>Value kept within min..max.</summary>
 	static public int Clamp (int value, int min, int max) { return (value < min) ? min : (value > max) ? max : value; }
 
-	/// <summary>Value kept within min..max.</summary>
-	static public float Clamp (float value, float min, float max) { return (value < min) ? min : (value > max) ? max : value; }
-
 	/// <summary>Value kept within 0..1.</summary>
 	static public float Clamp01 (float value) { return (value < 0f) ? 0f : (value > 1f) ? 1f : value; }
 
@@ -355,7 +346,4 @@ static public class Random
 
 	/// <summary>Random float in min..max.</summary>
 	static public float Range (float min, float max) { return min + (float)mRand.NextDouble() * (max - min); }
-
-	/// <summary>Random integer in min..max-1 (min if max is not above it).</summary>
-	static public int Range (int min, int max) { return (max > min) ? mRand.Next(min, max) : min; }
 }
