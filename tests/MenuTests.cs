@@ -120,8 +120,7 @@ public class MenuTests : GameTest
 	public void ProfileShowsLevelChecksVersionAndExports ()
 	{
 		Menu(612345);
-		Do("profile-server");
-		ProfileServer.latestVersion = 170;
+		Do("profile-server 170");
 		Do("click Open Profile");
 		Assert.Equal("13", Text("Profile/Level"));
 		Assert.Equal("Lieutenant", Text("Profile/Rank"));
