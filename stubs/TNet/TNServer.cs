@@ -289,7 +289,7 @@ namespace TNet
 			if (to != null)
 			{
 				if (to == me) obj.Call(id, name, args);
-				else if (ch != null && ch.players.Contains(to)) Deliver(new Call { to = to, uid = obj.uid, rfcID = id, rfcName = name, args = args });
+				else if (ch != null && ch.players.Contains(to)) Deliver(to, obj.uid, id, name, args);
 				return;
 			}
 
@@ -308,7 +308,7 @@ namespace TNet
 				{
 					Player p = ch.players[i];
 					if (p != me && (target != Target.Host || p == ch.host))
-						Deliver(new Call { to = p, uid = obj.uid, rfcID = id, rfcName = name, args = args });
+						Deliver(p, obj.uid, id, name, args);
 				}
 			}
 
@@ -316,9 +316,13 @@ namespace TNet
 				obj.Call(id, name, args);
 		}
 
-		static void Deliver (Call c)
+		/// <summary>
+		/// Record a call as delivered to a remote player.
+		/// </summary>
+
+		static void Deliver (Player to, uint uid, byte id, string name, object[] args)
 		{
-			sent.Add(c);
+			sent.Add(new Call { to = to, uid = uid, rfcID = id, rfcName = name, args = args });
 			if (sent.size > 1000) sent.RemoveAt(0);
 		}
 
@@ -334,7 +338,7 @@ namespace TNet
 			for (int i = 0; i < calls.Length; ++i)
 			{
 				if (to == TNManager.player) Receive(calls[i].uid, calls[i].rfcID, calls[i].rfcName, calls[i].args);
-				else Deliver(new Call { to = to, uid = calls[i].uid, rfcID = calls[i].rfcID, rfcName = calls[i].rfcName, args = calls[i].args });
+				else Deliver(to, calls[i].uid, calls[i].rfcID, calls[i].rfcName, calls[i].args);
 			}
 		}
 
