@@ -530,6 +530,7 @@ public class Galaxy : TNBehaviour
 	static Vector3 GetKnownCenter ()
 	{
 		Vector3 center = Vector3.zero;
+		int count = 0;
 
 		if (StarSystem.list.size > 0)
 		{
@@ -537,10 +538,12 @@ public class Galaxy : TNBehaviour
 			{
 				StarSystem sys = StarSystem.list[i];
 				if (sys.controllingFaction != null)
+				{
 					center += sys.position;
+					++count;
+				}
 			}
-			// Divides by the total number of systems, not only the controlled ones.
-			center *= (1f / StarSystem.list.size);
+			if (count > 0) center *= (1f / count);
 		}
 		return center;
 	}

@@ -302,7 +302,7 @@ public class GameManager : TNBehaviour
 
 		if (fac != null)
 		{
-			bool won = (fac == GameFaction.winningFaction && GameTime.time > 90f);
+			bool won = (fac == GameFaction.winningFaction && !fac.hasBeenDefeated);
 			int score = PlayerProfile.ranked ? fac.CalculateScore() : 0;
 			int w = won ? 1 : 0;
 			PlayerProfile.AwardExperience(score, w, 1 - w,

@@ -204,6 +204,7 @@ public class GameTutorial : MonoBehaviour
 					// Written here so the tutorial does not start again next game.
 					PlayerPrefs.SetInt("Tutorial", 0);
 					keepGoing = false;
+					break;
 				}
 				break;
 

@@ -497,7 +497,7 @@ public class PlayerProfile : MonoBehaviour
 			if (accessLevel < 2)
 			{
 				string url = string.Format(
-					"http://profiles.example/save.php?id={0}&t={1}&d={2}&v={3}&n={4}&u={5}&z={6}",
+					"https://profiles.example/save.php?id={0}&t={1}&d={2}&v={3}&n={4}&u={5}&z={6}",
 					mInst.mID,
 					mInst.mToken,
 					UIVersion.deviceID,
@@ -510,7 +510,7 @@ public class PlayerProfile : MonoBehaviour
 			else
 			{
 				string url = string.Format(
-					"http://profiles.example/save.php?id={0}&t={1}&n={2}&x={3}&w={4}&l={5}&a={6}&b={7}&c={8}&d={9}&v={10}&u={11}&z={12}",
+					"https://profiles.example/save.php?id={0}&t={1}&n={2}&x={3}&w={4}&l={5}&a={6}&b={7}&c={8}&d={9}&v={10}&u={11}&z={12}",
 					mInst.mID,
 					mInst.mToken,
 					WWW.EscapeURL(mInst.mName),
@@ -681,13 +681,13 @@ public class PlayerProfile : MonoBehaviour
 			int id = 0;
 			int.TryParse(mRequest.text, out id);
 
-			if (mID != id)
+			if (id != 0 && mID != id)
 			{
 				mID = id;
 				PlayerPrefs.SetInt("ID", mID);
 			}
 
-			success = (mID != 0);
+			success = (id != 0);
 		}
 
 		if (success && accessLevel < 1)

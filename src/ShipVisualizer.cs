@@ -28,7 +28,7 @@ public class ShipVisualizer : MonoBehaviour
 		uint faction = 0;
 		Color cachedColor = Color.white;
 		uint pfID = (GameFaction.playerControlled != null) ? GameFaction.playerControlled.uid : 0;
-		bool multiUser = (GameManager.gameType == GameManager.GameType.SinglePlayer || GameManager.gameType == GameManager.GameType.Hotseat);
+		bool multiUser = (GameManager.gameType == GameManager.GameType.Hotseat);
 
 		material.SetPass(0);
 

@@ -74,7 +74,7 @@ public class UIAnimateExp : MonoBehaviour
 				// mStart is zero-based, hence the + 1 on the displayed level.
 				label.text = (mStart + 1).ToString();
 				title.text = PlayerProfile.GetTitle(mStart);
-				if (expLabel != null) expLabel.text = "0";
+				if (expLabel != null) expLabel.text = (mStart * 50000).ToString("#,##0");
 				anim.Play();
 			}
 		}

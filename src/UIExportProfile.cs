@@ -54,7 +54,7 @@ public class UIExportProfile : MonoBehaviour
     {
         if (success)
         {
-            string url = "http://starlink.drararix.com/export.php?id={0}&token={1}&v={2}";
+            string url = "https://starlink.drararix.com/export.php?id={0}&token={1}&v={2}";
             url = string.Format(url, PlayerProfile.uid, PlayerProfile.token, UIVersion.version);
             GameWebRequest.Create(url, OnResult);
         }

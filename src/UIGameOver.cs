@@ -21,7 +21,7 @@ public class UIGameOver : MonoBehaviour
 
         var fact = GameFaction.winningFaction;
 
-        if (fact != null && GameFaction.playerControlled == fact && GameTime.time > 90f)
+        if (fact != null && GameFaction.playerControlled == fact && !fact.hasBeenDefeated)
         {
             titleLabel.color = new Color(0.3f, 1f, 0f, 0f);
             titleLabel.text = Localization.Get("Victory");

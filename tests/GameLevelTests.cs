@@ -407,17 +407,7 @@ public class GameLevelTests : GameLevelTest
 		int exp = PlayerProfile.experience;
 
 		// Faction 2 and 3 lose every star and ship: they are eliminated and the player wins
-		for (int f = 2; f <= 3; ++f)
-		{
-			for (int i = 0; i < StarSystem.list.size; ++i)
-			{
-				StarSystem sys = StarSystem.list[i];
-				if (sys.ownerFaction == Faction(f)) sys.SetOwner(null);
-				sys.ModifyFleetSize(sys.GetFleet(Faction(f)), -1000, false, true);
-			}
-		}
-		for (int i = Hyperspace.ships.size; i > 0; ) if (Hyperspace.ships[--i].faction != Faction(1)) Hyperspace.ships.RemoveAt(i);
-		Wait(1f);
+		EliminateAllButFaction1();
 		Assert.True(Faction(2).hasBeenDefeated && Faction(3).hasBeenDefeated);
 		Assert.Contains(" has been eliminated.", Screen());
 		Assert.False(GameManager.gameStarted);
@@ -443,14 +433,50 @@ public class GameLevelTests : GameLevelTest
 		Assert.Equal(time, GameTime.time);
 	}
 
+	/// <summary>Factions 2 and 3 lose every star and ship; then a second of frames runs.</summary>
+	void EliminateAllButFaction1 ()
+	{
+		for (int f = 2; f <= 3; ++f)
+		{
+			for (int i = 0; i < StarSystem.list.size; ++i)
+			{
+				StarSystem sys = StarSystem.list[i];
+				if (sys.ownerFaction == Faction(f)) sys.SetOwner(null);
+				sys.ModifyFleetSize(sys.GetFleet(Faction(f)), -1000, false, true);
+			}
+		}
+		for (int i = Hyperspace.ships.size; i > 0; ) if (Hyperspace.ships[--i].faction != Faction(1)) Hyperspace.ships.RemoveAt(i);
+		Wait(1f);
+	}
+
+	[Fact]
+	public void Job08_AWinInTheFirstMinuteIsAVictoryAndCountsAsWon ()
+	{
+		Play("Small");
+		Take();
+		Wait(30f);
+		EliminateAllButFaction1();
+		Wait(2f);
+		Assert.Contains("Game Over/Result: Victory", Screen());
+		Assert.Equal(1, PlayerPrefs.GetInt("Won"));
+		Assert.Equal(0, PlayerPrefs.GetInt("Lost"));
+	}
+
 	[Fact]
 	public void Job09_ExitForfeitsThenQuits ()
 	{
 		Play("Small");
 		Take();
+		Wait(95f);
+
+		// The player leads in stars, yet gives up: a defeat, counted as lost
+		for (int i = 0; i < 9; ++i) StarSystem.list[i].SetOwner(Faction(1));
+		Wait(1f);
+		Assert.Same(Faction(1), GameFaction.winningFaction);
 		Do("click Exit");
 		Assert.True(Faction(1).hasBeenDefeated);
 		Assert.Contains("Game Over/Result: Defeat", Screen());
+		Assert.Equal(1, PlayerPrefs.GetInt("Lost"));
 		Assert.Contains("Status Text: You have been eliminated!", Screen());
 		Do("click Exit");
 		Assert.Equal("Menu", Application.loadedLevelName);

@@ -1,3 +1,4 @@
+using System;
 using CodeStage.AntiCheat.Detectors;
 using TNet;
 using UnityEngine;
@@ -246,6 +247,15 @@ public class MenuTests : GameTest
 		Assert.Equal("Error", Text("Message Window/Title"));
 		Do("click Close Message");
 		Assert.True(Enabled("Buy Full Version"));
+
+		// The save is answered with text that is no id (here the version page's): an error, and the stored id stays
+		ProfileServer.fail = false;
+		Environment.SetEnvironmentVariable("UNITY_WWW_BASE", Environment.GetEnvironmentVariable("UNITY_WWW_BASE") + "/v4.php?");
+		Do("click Buy Full Version");
+		Wait(1f);
+		Assert.Equal("Error", Text("Message Window/Title"));
+		Assert.Equal(1, PlayerProfile.uid);
+		Assert.Equal(1, PlayerPrefs.GetInt("ID"));
 	}
 
 	// Job 16
