@@ -66,15 +66,15 @@ static public partial class LevelBuilder
 
 		// Game over panel, hiding the card list while shown; its progress panel animates the experience
 		GameObject over = Hidden("Game Over", mUI, typeof(UIGameOver), typeof(SetActiveProperty));
-		UIGameOver go = over.GetComponent<UIGameOver>();
-		go.titleLabel = Label("Result", over, "");
-		go.scoreLabel = Label("Score", over, "");
+		UIGameOver gameOver = over.GetComponent<UIGameOver>();
+		gameOver.titleLabel = Label("Result", over, "");
+		gameOver.scoreLabel = Label("Score", over, "");
 		SetActiveProperty sap = over.GetComponent<SetActiveProperty>();
 		sap.target = cl.gameObject;
 		sap.activeState = false;
 
 		GameObject prog = Hidden("Progress", over, typeof(UIPanel), typeof(TweenAlpha), typeof(UIAnimateExp));
-		go.progressPanel = prog.GetComponent<UIPanel>();
+		gameOver.progressPanel = prog.GetComponent<UIPanel>();
 		TweenAlpha ta = prog.GetComponent<TweenAlpha>();
 		ta.from = 0f;
 		ta.to = 1f;

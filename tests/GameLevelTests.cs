@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 1-11: a game level played through the start's builder and input commands.
+/// A game level played through the start's builder and input commands.
 /// Small, Seed 1234, Players 3: Faction 1's home is Star 31 (routes to Star 13 and Star 24).
 /// </summary>
 
@@ -47,7 +47,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job01_StartGame ()
+	public void StartGame ()
 	{
 		string[] levels = { "Small", "Medium", "Large" };
 		int[] counts = { 15, 23, 32 };
@@ -86,7 +86,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job02_StarsBuildShipsFightAndChangeOwner ()
+	public void StarsBuildShipsFightAndChangeOwner ()
 	{
 		Play("Small");
 		Take();
@@ -110,7 +110,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job03_RedirectFleet ()
+	public void RedirectFleet ()
 	{
 		Play("Small");
 		Take();
@@ -156,7 +156,7 @@ public class GameLevelTests : GameLevelTest
 	int Ships (string star, int faction) { return Star(star).GetFleet(Faction(faction)).size; }
 
 	[Fact]
-	public void Job04_CardsOnOneStar ()
+	public void CardsOnOneStar ()
 	{
 		// Decks of 13 points: the extra points recorded by the billing stand-in raise the 12 to 14
 		Unibiller.TestRecordPurchase(IAP.extraPoints);
@@ -234,7 +234,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job04_CardsBetweenTwoStars ()
+	public void CardsBetweenTwoStars ()
 	{
 		PlayWith("Degrade", "Stabilize", "Add", "Remove");
 		StarSystem home = Star("Star 31"), s13 = Star("Star 13"), s24 = Star("Star 24"), far = null;
@@ -285,9 +285,9 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job05_AIFactionsSendFleetsAndPlayCards ()
+	public void AIFactionsSendFleetsAndPlayCards ()
 	{
-		Play("Small", false, "Challenge", "Hard");
+		Play("Small", false, GameManager.challengeKey, "Hard");
 		Assert.Equal(GameFaction.Personality.Offensive, Faction(2).personality);
 		Take();
 		List<string> played = new List<string>();
@@ -318,7 +318,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job06_WhatThePlayerSees ()
+	public void WhatThePlayerSees ()
 	{
 		Play("Small");
 		Take();
@@ -355,7 +355,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job07_Tutorial ()
+	public void TutorialPausesAtEachStepThenEnds ()
 	{
 		Play("Small", true);
 		Take();
@@ -397,7 +397,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job08_GameEnd ()
+	public void GameEndShowsTheResultAndAwardsExperience ()
 	{
 		Play("Small");
 		Take();
@@ -450,7 +450,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job08_AWinInTheFirstMinuteIsAVictoryAndCountsAsWon ()
+	public void AWinInTheFirstMinuteIsAVictoryAndCountsAsWon ()
 	{
 		Play("Small");
 		Take();
@@ -463,7 +463,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job09_ExitForfeitsThenQuits ()
+	public void ExitForfeitsThenQuits ()
 	{
 		Play("Small");
 		Take();
@@ -486,14 +486,14 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job10_PingInNetworkGameOnly ()
+	public void PingInNetworkGameOnly ()
 	{
 		Play("Small");
 		Take();
 		Do("rclick Star 31");
 		Assert.Null(Find("Ping(Clone)"));
 
-		Play("Small", false, "Game Type", "Multiplayer");
+		Play("Small", false, GameManager.gameTypeKey, "Multiplayer");
 		Take();
 		Do("rclick Star 31");
 		Assert.Equal(Star("Star 31").position, Find("Ping(Clone)").transform.position);
@@ -501,7 +501,7 @@ public class GameLevelTests : GameLevelTest
 	}
 
 	[Fact]
-	public void Job11_HudParts ()
+	public void HudParts ()
 	{
 		Play("Small");
 		Wait(1f);

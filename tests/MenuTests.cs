@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The Menu level's jobs (background galaxy, deck, profile, upgrade and purchases, anti-cheat) through the start,
+/// The Menu level's features (background galaxy, deck, profile, upgrade and purchases, anti-cheat) through the start,
 /// then the rules they rest on.
 /// </summary>
 
@@ -43,11 +43,10 @@ public class MenuTests : GameTest
 
 	bool Shown (string path) { GameObject go = Obj(path); return go != null && go.activeInHierarchy; }
 
-	// Job 12
 	[Fact]
 	public void MenuGalaxyPlaysItselfWithAIOnlyAndSendsNothing ()
 	{
-		Load("Menu", "Challenge", "Nightmare");
+		Load("Menu", GameManager.challengeKey, "Nightmare");
 		Do("click Internet Lobby");
 		Wait(0.5f);
 		Do("join Alice");
@@ -75,7 +74,6 @@ public class MenuTests : GameTest
 		Assert.Equal(0, TNServer.savedCalls.size);
 	}
 
-	// Job 13
 	[Fact]
 	public void DeckChoosesCardsWithinTheAbilityPoints ()
 	{
@@ -116,7 +114,6 @@ public class MenuTests : GameTest
 		Assert.False(Shown("Abilities Window"));
 	}
 
-	// Job 14
 	[Fact]
 	public void ProfileShowsLevelChecksVersionAndExports ()
 	{
@@ -169,7 +166,6 @@ public class MenuTests : GameTest
 		Assert.False(Enabled("Export Profile"));
 	}
 
-	// Job 15
 	[Fact]
 	public void LargeCardsNeedTheUpgradeWhichBillingNeverSells ()
 	{
@@ -219,7 +215,7 @@ public class MenuTests : GameTest
 		Assert.Equal(1, PlayerProfile.accessLevel);
 	}
 
-	// Job 15: marketplaces that sell through the web page save the profile online first
+	// Marketplaces that sell through the web page save the profile online first
 	[Fact]
 	public void UpgradeButtonOffGoogleSavesOnlineThenOpensThePage ()
 	{
@@ -258,7 +254,6 @@ public class MenuTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("ID"));
 	}
 
-	// Job 16
 	[Fact]
 	public void DetectedCheatQuitsTheApplication ()
 	{
@@ -374,8 +369,8 @@ public class MenuTests : GameTest
 		Assert.Equal(PlayerProfile.maxExp, PlayerProfile.experience);
 
 		Assert.Equal(1, PlayerProfile.GetLevelByExp(49999));
-		Assert.Equal(2, PlayerProfile.GetLevelByExp(50000));
-		Assert.Equal(70, PlayerProfile.GetLevelByExp(PlayerProfile.maxExp + 50000));
+		Assert.Equal(2, PlayerProfile.GetLevelByExp(PlayerProfile.expPerLevel));
+		Assert.Equal(70, PlayerProfile.GetLevelByExp(PlayerProfile.maxExp + PlayerProfile.expPerLevel));
 		Assert.Equal(0.5f, PlayerProfile.GetProgressToNextLevel(75000));
 		Assert.Equal("Cadet", PlayerProfile.GetTitleByExp(249999));
 		Assert.Equal("Ensign", PlayerProfile.GetTitleByExp(250000));

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Multiplayer jobs (lobby, in-game chat, the network game) through the start and the server stand-in, and their rules.
+/// Multiplayer features (lobby, in-game chat, the network game) through the start and the server stand-in, and their rules.
 /// </summary>
 
 public class MultiplayerTests : GameTest

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Rules the game level's jobs rest on, on the Small galaxy (Seed 1234, Players 3: homes Star 31, 14 and 26 of
+/// Rules the game level's features rest on, on the Small galaxy (Seed 1234, Players 3: homes Star 31, 14 and 26 of
 /// Factions 1, 2 and 3; Factions 4 to 6 own nothing). No faction is taken, so nothing moves unless a test says so.
 /// </summary>
 
