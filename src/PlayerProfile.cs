@@ -390,7 +390,7 @@ public class PlayerProfile : MonoBehaviour
 	static public float GetProgressToNextLevel (int exp)
 	{
 		int prev = GetLevelByExp(exp) - 1;
-		return (exp - prev * expPerLevel) / 50000f;
+		return (exp - prev * expPerLevel) / (float)expPerLevel;
 	}
 
 	/// <summary>

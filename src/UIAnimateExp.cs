@@ -29,8 +29,8 @@ public class UIAnimateExp : MonoBehaviour
 	void AnimateExp ()
 	{
 		mStarted = true;
-		// This assumes 50000 experience per level. Starting at 120000 gives mStart 2.
-		mStart = PlayerProfile.startingExperience / 50000;
+		// Starting at 120000 gives mStart 2.
+		mStart = PlayerProfile.startingExperience / PlayerProfile.expPerLevel;
 		mEnd = PlayerProfile.level;
 		mTargetValue = PlayerProfile.GetProgressToNextLevel(PlayerProfile.experience);
 		Set(PlayerProfile.startingExperience);
@@ -61,9 +61,9 @@ public class UIAnimateExp : MonoBehaviour
 
 				if (expLabel != null)
 				{
-					// Shown experience is (mStart + fill) × 50000. For example, mStart 2 at half a
+					// Shown experience is (mStart + fill) × expPerLevel. For example, mStart 2 at half a
 					// bar gives 125,000.
-					int exp = Mathf.RoundToInt((mStart + val) * 50000f);
+					int exp = Mathf.RoundToInt((mStart + val) * PlayerProfile.expPerLevel);
 					expLabel.text = exp.ToString("#,##0");
 				}
 			}
@@ -74,7 +74,7 @@ public class UIAnimateExp : MonoBehaviour
 				// mStart is zero-based, hence the + 1 on the displayed level.
 				label.text = (mStart + 1).ToString();
 				title.text = PlayerProfile.GetTitle(mStart);
-				if (expLabel != null) expLabel.text = (mStart * 50000).ToString("#,##0");
+				if (expLabel != null) expLabel.text = (mStart * PlayerProfile.expPerLevel).ToString("#,##0");
 				anim.Play();
 			}
 		}
