@@ -906,7 +906,7 @@ public class GameFaction : TNBehaviour
 			}
 		}
 
-		int minScore = Mathf.RoundToInt((took / 60f) * 3333f * Mathf.Min(0.5f, (float)maxStars / (float)StarSystem.totalOwnedStars));
+		int minScore = Mathf.RoundToInt((took / 60f) * 3333f * Mathf.Min(0.5f, (float)maxStars / StarSystem.totalOwnedStars));
 		score = Mathf.Max(score, minScore);
 
 		// Apply the challenge bonus and negate it with the time factor (since this one becomes bigger with time spent)

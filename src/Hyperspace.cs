@@ -354,8 +354,8 @@ public class Hyperspace : TNBehaviour
 
 		for (int i = 0; i < routes.Length; )
 		{
-			StarSystem s1 = StarSystem.Find((uint)routes[i++]);
-			StarSystem s2 = StarSystem.Find((uint)routes[i++]);
+			StarSystem s1 = StarSystem.Find(routes[i++]);
+			StarSystem s2 = StarSystem.Find(routes[i++]);
 
 			if (s1 != null && s2 != null)
 			{

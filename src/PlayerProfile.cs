@@ -465,7 +465,7 @@ public class PlayerProfile : MonoBehaviour
 		{
 			float factor = Mathf.Clamp01(level / 20f);
 			factor = Mathf.Lerp(factor, factor * factor, 0.5f);
-			exp = Mathf.RoundToInt((float)exp * Mathf.Lerp(10f, 1f, factor));
+			exp = Mathf.RoundToInt(exp * Mathf.Lerp(10f, 1f, factor));
 
 			int newExp = exp + experience;
 			newExp = Mathf.Min(maxExp, newExp);

@@ -25,7 +25,7 @@ public class UISummaryColumn : MonoBehaviour
 		{
 			case 0: return mFaction.ownedStars;
 			// One less than the number captured, never below zero.
-			case 1: return Mathf.Max(1, (int)mFaction.starsCaptured) - 1;
+			case 1: return Mathf.Max(1, mFaction.starsCaptured) - 1;
 			case 2: return mFaction.starsLost;
 			case 3: return mFaction.maxStars;
 			case 4: return mFaction.shipsCreated;
