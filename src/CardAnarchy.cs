@@ -8,9 +8,7 @@ public class CardAnarchy : GameCard
 		// control instead.
 		if (TNManager.isHosting && target.ownerFaction != null)
 		{
-			CardPatriotism pat = target.ownerFaction.GetCard<CardPatriotism>();
-
-			if (pat == null)
+			if (target.ownerFaction.GetCard<CardPatriotism>() == null)
 			{
 				target.CauseAnarchy();
 			}

@@ -652,8 +652,7 @@ public class PlayerProfile : MonoBehaviour
 
 			try
 			{
-				string url = saveURL;
-				mRequest = new WWW(url);
+				mRequest = new WWW(saveURL);
 			}
 			catch (System.Exception ex)
 			{

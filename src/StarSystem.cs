@@ -1646,8 +1646,7 @@ public class StarSystem : TNBehaviour
 				// Set the new route
 				fleet.route = route;
 
-				StarSystem arrow = (canControl) ? sys : null;
-				SetArrowTarget(arrow);
+				SetArrowTarget((canControl) ? sys : null);
 			}
 		}
 		return true;
@@ -1714,9 +1713,7 @@ public class StarSystem : TNBehaviour
 			// If the emitter is present, just let it keep playing until the last particle dies
 			if (fleet2.particles != null)
 			{
-				bool vis = (sh > 1f);
-
-				if (vis)
+				if (sh > 1f)
 				{
 					fleet2.particles.emissionRate = sh / fleet2.particles.startLifetime;
 					fleet2.particles.transform.localPosition = new Vector3(0f, Mathf.Min(0.95f, fleet2.size * 0.01f), 0f);

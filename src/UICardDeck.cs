@@ -23,8 +23,7 @@ public class UICardDeck : MonoBehaviour
 		{
 			Card card = CardDeck.list[startingOffset + i];
 			GameObject go = NGUITools.AddChild(gameObject, cardPrefab);
-			UICardSelection sel = go.GetComponent<UICardSelection>();
-			sel.card = card;
+			go.GetComponent<UICardSelection>().card = card;
 			// Any card shown in a grid counts as unlocked.
 			card.hasBeenUnlocked = true;
 		}

@@ -69,8 +69,7 @@ public class UIFactionList : MonoBehaviour
 
         list.Sort(delegate(GameFaction f1, GameFaction f2) { return f1.uid.CompareTo(f2.uid); });
 
-        int count = list.size;
-        float offset = (-count * 0.5f * spacing) + (spacing * 0.25f);
+        float offset = (-list.size * 0.5f * spacing) + (spacing * 0.25f);
 
         for (int i = 0; i < list.size; ++i)
         {

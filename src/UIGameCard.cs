@@ -123,8 +123,7 @@ public class UIGameCard : MonoBehaviour
 		// Clicks are ignored until the slide-in tween finishes, then re-enabled.
 		collider.enabled = false;
 
-		Transform t = anim.transform;
-		t.localPosition = new Vector3(80f, 0f, 0f);
+		anim.transform.localPosition = new Vector3(80f, 0f, 0f);
 		TweenPosition tp = TweenPosition.Begin(anim.gameObject, 0.15f, Vector3.zero);
 		tp.method = UITweener.Method.EaseOut;
 		EventDelegate.Add(tp.onFinished, EnableCollider, true);

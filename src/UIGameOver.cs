@@ -53,9 +53,7 @@ public class UIGameOver : MonoBehaviour
         {
             progressPanel.alpha = 0f;
             progressPanel.gameObject.SetActive(true);
-            var arr = progressPanel.GetComponents<UITweener>();
-
-            foreach (UITweener tw in arr)
+            foreach (UITweener tw in progressPanel.GetComponents<UITweener>())
             {
                 tw.enabled = true;
                 tw.delay = 4f;

@@ -43,8 +43,7 @@ public class UIStarHUD : MonoBehaviour
 		// If this fleet was already in the list, let it go through
 		for (int i = 0; i < mFleets.size; ++i)
 		{
-			StarSystem.Fleet f = mFleets[i];
-			if (fleet == f) return true;
+			if (fleet == mFleets[i]) return true;
 		}
 
 		// If this fleet is large enough, show it
