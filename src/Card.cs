@@ -35,7 +35,7 @@ public class Card
 	public bool			chosen;
 	public int			level;
 
-	Card mCard;
+	Card mCounterCard;
 
 	/// <summary>
 	/// Whether the card can be played.
@@ -91,13 +91,13 @@ public class Card
 		{
 			// The lookup result is cached; a counter name not found in the deck is cleared so the
 			// search isn't repeated.
-			if (mCard == null)
+			if (mCounterCard == null)
 			{
 				if (string.IsNullOrEmpty(counter)) return null;
-				mCard = CardDeck.GetCard(counter);
-				if (mCard == null) counter = null;
+				mCounterCard = CardDeck.GetCard(counter);
+				if (mCounterCard == null) counter = null;
 			}
-			return mCard;
+			return mCounterCard;
 		}
 	}
 }

@@ -6,23 +6,23 @@ public class CardRecruits : GameCard
 	{
 		if (TNManager.isHosting)
 		{
-			int maxFleetSize = 0;
+			int recruits = 0;
 
 			// Own system gives the most recruits, a system where the caster already has ships
 			// fewer, any other the fewest.
 			if (target.ownerFaction == faction)
 			{
-				maxFleetSize = GameManager.random.Range(30, 40);
+				recruits = GameManager.random.Range(30, 40);
 			}
 			else if (target.GetFleet(faction).size > 0)
 			{
-				maxFleetSize = GameManager.random.Range(20, 30);
+				recruits = GameManager.random.Range(20, 30);
 			}
 			else
 			{
-				maxFleetSize = GameManager.random.Range(5, 10);
+				recruits = GameManager.random.Range(5, 10);
 			}
-			target.ModifyFleetSize(target.GetFleet(faction), maxFleetSize, false, true);
+			target.ModifyFleetSize(target.GetFleet(faction), recruits, false, true);
 		}
 		if (isVisible) target.Mark(StarSystem.MarkType.Ability, faction.color);
 	}

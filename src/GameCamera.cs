@@ -100,9 +100,9 @@ public class GameCamera : MonoBehaviour
 		// with bw 12, bh 6 and a 16:9 screen, zoom = 6 × (2 / 1.78), which is about 6.75.
 		float bw = ext.x + 2f;
 		float bh = ext.z + 2f;
-		float offset = bw / bh;
-		float screenOffset = (float)Screen.width / Screen.height;
-		mTargetZoom = offset > screenOffset ? bh * (offset / screenOffset) : bh;
+		float aspect = bw / bh;
+		float screenAspect = (float)Screen.width / Screen.height;
+		mTargetZoom = aspect > screenAspect ? bh * (aspect / screenAspect) : bh;
 	}
 
 	/// <summary>

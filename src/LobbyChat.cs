@@ -172,10 +172,10 @@ public class LobbyChat : TNBehaviour
 	void ChatAreaClick (GameObject go)
 	{
 		// See if clicked URL is a valid game link
-		var hex = chatList.textLabel.GetUrlAtPosition(UICamera.lastHit.point);
+		var url = chatList.textLabel.GetUrlAtPosition(UICamera.lastHit.point);
 
 		// If this is indeed a link, and it's a valid one...
-		if (!string.IsNullOrEmpty(hex))
+		if (!string.IsNullOrEmpty(url))
 		{
 			// Ability assignment window must be shown first
 			if (UIWindowSelector.abilityWindow != null && CardDeck.inventorySize == 0 && PlayerProfile.abilityPoints > 0)
@@ -190,7 +190,7 @@ public class LobbyChat : TNBehaviour
 			string mapName;
 			bool pass;
 
-			if (DecodeInfo(hex, out channelID, out mapName, out pass))
+			if (DecodeInfo(url, out channelID, out mapName, out pass))
 			{
 				if (pass)
 				{

@@ -50,8 +50,8 @@ public class OneShotEmitter : MonoBehaviour
 			}
 		}
 
-		GameObject okGo = GameObject.Instantiate(prefab, pos, Quaternion.identity) as GameObject;
-		OneShotEmitter script = okGo.GetComponent<OneShotEmitter>();
+		GameObject clone = GameObject.Instantiate(prefab, pos, Quaternion.identity) as GameObject;
+		OneShotEmitter script = clone.GetComponent<OneShotEmitter>();
 		script.mPrefab = prefab;
 		script.mActive = true;
 		script.mSys.startColor = color;

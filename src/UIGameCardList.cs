@@ -40,15 +40,15 @@ public class UIGameCardList : MonoBehaviour
 	{
 		for (int i = 0; i < mList.size; ++i)
 		{
-			Entry later = mList[i];
-			if (later.ui.card != card) continue;
+			Entry e = mList[i];
+			if (e.ui.card != card) continue;
 
-			if (later.ui.faction == fac && later.ui.ownedByPlayer == ownedByPlayer)
-				return later;
+			if (e.ui.faction == fac && e.ui.ownedByPlayer == ownedByPlayer)
+				return e;
 
 			// An entry with no faction is reused whenever no local faction exists.
-			if (later.ui.faction == null && GameFaction.playerControlled == null)
-				return later;
+			if (e.ui.faction == null && GameFaction.playerControlled == null)
+				return e;
 		}
 
 		// When no entry matches, a new UI card is created and added.
