@@ -443,9 +443,8 @@ public class Galaxy : TNBehaviour
 			 StarSystem src = StarSystem.list[i];
 
 			// The shared static center is reset to the bounds center before measuring src. It is
-			// then moved 20% toward... Correction: it is then moved to a point 20% of the way from
-			// src toward the bounds center, so nearby candidates are sorted by distance from src,
-			// slightly biased toward the middle.
+			// then moved to a point 20% of the way from src toward the bounds center, so nearby
+			// candidates are sorted by distance from src, slightly biased toward the middle.
 			center = c;
 			float dist = GetDistance(src);
 			float factor = Mathf.Clamp01(dist / ext);

@@ -270,7 +270,7 @@ public class SpringPosition : MonoBehaviour
 }
 
 /// <summary>
-/// Plays an Animation forward or in reverse; a whole play lasts the Animation stand-in's half second (real time).
+/// Plays an Animation forward or in reverse; a whole play lasts half a second (real time).
 /// </summary>
 public class ActiveAnimation : MonoBehaviour
 {

@@ -63,7 +63,7 @@ public class Camera : Behaviour
 }
 
 /// <summary>
-/// Animation: Play marks it as playing for half a second of scaled time; nothing moves.
+/// Animation: Play starts nothing visible (ActiveAnimation times a play); nothing moves.
 /// </summary>
 
 public class Animation : Behaviour
